@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+
+namespace ValteTra.IO
+{
+    public class BitStream
+    {
+        private readonly Stream        _Stream;
+        private readonly UInt32        _Length;
+
+        private UInt32                 _BytesLeft;
+        private UInt32                 _Position;
+        private UInt32                 _BitBufferPointer;    
+        private UInt32                 _BitBufferBitsLeft;
+        private Byte                   _BitBufferOffset;     
+
+        public UInt32 Length                 { get { return _Length;         } }
+
+        protected UInt32 BytesLeft           { get { return _BytesLeft;       } set { _BytesLeft           = value; } }
+        public    UInt32 Position            { get { return _Position;        } protected set { _Position            = value; } }
+        protected UInt32 BitBufferPointer    { get { return _BitBufferPointer;} set { _BitBufferPointer    = value; } }
+        protected UInt32 BitBufferBitsLeft   { get { return _BitBufferBitsLeft;} set { _BitBufferBitsLeft   = value; } }
+        protected Byte   BitBufferOffset     { get { return _BitBufferOffset; } set { _BitBufferOffset     = value; } }
+
+        private byte[] _BitBuffer = new byte[(1 << 16) / 2];
+        
+        public BitStream(Stream vStream, UInt32 vBits)
+        {
+            _Stream = vStream;
+            _Length = vBits;
+            
+            _Position = 0;
+            _BytesLeft = (Length-1) / 8 + 1;
+            
+            _BitBufferPointer    = 0; // buffer's current position
+            _BitBufferOffset     = 0; // lets us step over already-decoded bits in BitStream buffer
+            _BitBufferBitsLeft   = 0; // buffer size
+        }
+        
+        protected UInt32 Ensure(UInt32 vBits)
+        {
+            if (BitBufferBitsLeft < vBits)
+            {
+                UInt32 xy = (BitBufferBitsLeft + 7) / 8;
+
+                if (BitBufferPointer != 0)
+                {
+                    for (Int32 i = 0; i < xy; i++)
+                    {
+                        _BitBuffer[i] = _BitBuffer[BitBufferPointer + i];
+                    }
+
+                    BitBufferPointer = 0;
+                }
+                
+                var xx = (UInt32)(_Stream.Position);
+                var yy = ((Int64)(_BitBuffer.Length)) - xy;
+                if (yy > BytesLeft) { yy = BytesLeft; }
+                
+                _Stream.Read(_BitBuffer, (Int32)(xy), (Int32)(yy));
+
+                xx = ((UInt32)(_Stream.Position)) - xx;
+                
+                BytesLeft -= xx;
+                BitBufferBitsLeft += xx * 8;
+                
+                xy += xx;
+            }
+            return 0;
+        }
+
+        public UInt32 PeekBits(Byte vBits)     // no bit movement
+        {
+            UInt32 vReturnValue = 0;
+
+            if (vBits > 0)
+            {
+                Ensure(32);
+                
+                vReturnValue =    ((((( (UInt32)(_BitBuffer[BitBufferPointer]) << 8)
+                +     (UInt32)(_BitBuffer[BitBufferPointer+1])) << 8)
+                +     (UInt32)(_BitBuffer[BitBufferPointer+2])) << 8)
+                +     (UInt32)(_BitBuffer[BitBufferPointer+3]) ;
+
+                vReturnValue <<=      BitBufferOffset;
+                vReturnValue >>= (32 - vBits);
+            }
+            
+            return vReturnValue;
+        }
+        
+        public Boolean SkipBits(Byte vBits)
+        {
+            bool vDataAvailable = vBits > (BitBufferBitsLeft);
+
+            if (vBits > 0)
+            {
+                Byte vByteNum       = (vDataAvailable == false) ? vBits : ((Byte)(BitBufferBitsLeft));
+
+                Position          += vByteNum;
+                BitBufferBitsLeft -= vByteNum;
+                BitBufferOffset   += vByteNum;
+
+                BitBufferPointer  += (UInt32)(BitBufferOffset >> 3);  // Right shift by 3 is same as divide by 8
+                BitBufferOffset   &= 0x07;
+            }
+
+            return vDataAvailable;      // if you read too far, you're done
+        }
+    }
+}
