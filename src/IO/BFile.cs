@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using ValteTra.ExceptionUtil;
 using ValteTra.IO;
 
 

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using ValteTra.Utility;
+using static ValteTra.IO.Utility;
 
 namespace ValteTra.IO
 {

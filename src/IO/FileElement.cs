@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ValteTra.IO.BinaryEncoding;
 
 namespace ValteTra.IO
 {

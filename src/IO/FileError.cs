@@ -1,5 +1,5 @@
 using System;
-using ValteTra.Utility;
+using static ValteTra.IO.Utility;
 
 namespace ValteTra.IO
 {
@@ -7,6 +7,8 @@ namespace ValteTra.IO
     {
         private readonly String _Error;
         public           String  Error  { get { return _Error;  } }
+        public static readonly FileError OK   = null;     // Success, as everywhere else: null
+        public static readonly FileError None = null;
         
         public FileError(String vError)
         {

@@ -64,9 +64,9 @@ namespace ValteTra.IO
                 return 0;
             }
 
-            protected virtual Flash.FlashControlModeEnum FlashGroupAMode { get{ return Flash.FlashControlModeEnum.___;} }
-            protected virtual Flash.FlashControlModeEnum FlashGroupBMode { get{ return Flash.FlashControlModeEnum.___;} }
-            protected virtual Flash.FlashControlModeEnum FlashGroupCMode { get{ return Flash.FlashControlModeEnum.___;} }
+            protected virtual Flash.FlashControlModeEnum FlashGroupAMode { get{ return Flash.FlashControlModeEnum._dash__dash__dash_;} }
+            protected virtual Flash.FlashControlModeEnum FlashGroupBMode { get{ return Flash.FlashControlModeEnum._dash__dash__dash_;} }
+            protected virtual Flash.FlashControlModeEnum FlashGroupCMode { get{ return Flash.FlashControlModeEnum._dash__dash__dash_;} }
             
             protected virtual uint FlashGroupAOutput { get{ return 0;} }
             protected virtual uint FlashGroupBOutput { get{ return 0;} }
@@ -93,7 +93,7 @@ namespace ValteTra.IO
                     case Flash.FlashGroupEnum.GroupC:
                         return FlashGroupCMode;
                 }
-                return Flash.FlashControlModeEnum.___;
+                return Flash.FlashControlModeEnum._dash__dash__dash_;
             }
 
             public uint FlashOutput(Flash.FlashGroupEnum vFlashGroup)
@@ -509,7 +509,7 @@ namespace ValteTra.IO
                             rString += " " + Flash.EmitFlashOutput(rFlashInfoStruct.FlashOutput(RFlashGroup));
                             break;
                         case Flash.FlashControlModeEnum.TTL:
-                        case Flash.FlashControlModeEnum.TTL_BL:
+                        case Flash.FlashControlModeEnum.TTL_dash_BL:
                             rString += " " + Flash.EmitFlashComp(rFlashInfoStruct.FlashExposureComp(RFlashGroup));
                             break;
                     }

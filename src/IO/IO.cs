@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using System.IO;
 
-using Utility = ValteTra.Utility;
 
 #endregion
 

@@ -367,11 +367,4 @@ namespace ValteTra.IO
 			return s;
 		}
 	}
-	///	FFDA	SOS	Start of scan
-	public class JpegDirectoryEntry_SOS : JpegDirectoryEntry
-	{
-		public JpegDirectoryEntry_SOS(ref TiffStream rTiffStream)
-		{
-		}
-	}
 }

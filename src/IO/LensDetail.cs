@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
-using ValteTra.Utility;
+using static ValteTra.IO.Utility;
 
 namespace ValteTra.IO
 {

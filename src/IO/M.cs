@@ -3,10 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 
-using NefUtil;
 using System.IO;
-using BC.ImageUtilities;
-using ValteTra.Exposure;
 using ValteTra.IO;
 
 namespace ValteTra.IO {

@@ -1,5 +1,5 @@
 using System.IO;
-using ValteTra.Utility;
+using static ValteTra.IO.Utility;
 using Path = System.IO.Path;
 
 namespace ValteTra.IO

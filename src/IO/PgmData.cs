@@ -7,8 +7,8 @@ using System.Text;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 
-using ValteTra.Utility;
-using ValteTra.RawData;
+using static ValteTra.IO.Utility;
+using static ValteTra.IO.RawData;
 using static ValteTra.IO.Statistical;
 
 
@@ -474,7 +474,7 @@ namespace ValteTra.IO
 		/// </summary>
 		private static Predicate<double> GE(double vTarget) => ((double obj) => (obj >= vTarget));
 
-		private string DumpHistogram(string vLabel, ValteTra.RawData.Histogram vH)
+		private string DumpHistogram(string vLabel, ValteTra.IO.RawData.Histogram vH)
 		{
 			string sValue = "";
 			string sLabel = vLabel;
@@ -488,7 +488,7 @@ namespace ValteTra.IO
 			sValue = sb.ToString();
 			return sValue;
 		}
-		private string DumpHistogram(string vLabel, ValteTra.RawData.HistogramFloat vH)
+		private string DumpHistogram(string vLabel, ValteTra.IO.RawData.HistogramFloat vH)
 		{
 			string sValue = "";
 			string sLabel = vLabel;

@@ -40,7 +40,7 @@ namespace ValteTra.IO
                             var vExifOffset = oExifDirectoryEntry.Scalar_UInt32;
                             var oExifDirectory = new TiffDirectory(ref X, ref _TiffStream, ref oTiffHeader, (UInt32)(vExifOffset), ref TiffTagInfo.Tiff);
                             if ((LastError = oExifDirectory.LastError) != null) { goto StopProcessing; }
-                            ImageProperties.Gather(ref oExifDirectory, MakerNoteHeader.MakerNoteEnum.None);
+                            ImageProperties.Gather(ref oExifDirectory, MakerNoteHeader.MakerNoteEnum.Unknown);
                         }
                         
                         new Rw2Data(ref _TiffStream, 0, ref oRootDirectory, ref oRootDirectory);

@@ -195,7 +195,7 @@ namespace ValteTra.IO
                                 }
                                 else
                                 {
-                                    if (ValteTra.Utility.FeatureList.HasFeature(ValteTra.Utility.FeatureList.Feature.JpegExtractThumbnail))
+                                    if (ValteTra.IO.Utility.FeatureList.HasFeature(ValteTra.IO.Utility.FeatureList.Feature.JpegExtractThumbnail))
                                     {
                                         ExifIFD = ThumbnailDirectory.Find(TiffTagInfo.TiffTagEnum.JPEGInterchangeFormat);
                                         UInt32 Offset = (ExifIFD != null ? ExifIFD.Scalar_UInt32 : 0);
@@ -209,7 +209,7 @@ namespace ValteTra.IO
                                         // zero, which skips the extraction.
                                         if (Offset != 0 && Length != 0 && (Int64)Offset + (Int64)Length <= (Int64)_TiffStream.Length)
                                         {
-                                            String OutputDirectory = (String)(ValteTra.Utility.FeatureList.GetValue(ValteTra.Utility.FeatureList.Feature.OutputDirectory));
+                                            String OutputDirectory = (String)(ValteTra.IO.Utility.FeatureList.GetValue(ValteTra.IO.Utility.FeatureList.Feature.OutputDirectory));
                                             String OutputFilename = Path.GetFileNameWithoutExtension(ValteTra.IO.ImageProperties.Get(ValteTra.IO.ImageProperties.Property._InputFilename));
                                             // Origin and position are saved and restored around
                                             // the read because the stream is shared. Later
@@ -534,7 +534,7 @@ namespace ValteTra.IO
                                 {
                                     PEFData[PEFIndex++] = (PefData)RawFile2;
                                 }
-                                if (RawFile2.GetType().Name == "JpegFile" && ValteTra.Utility.FeatureList.HasFeature(ValteTra.Utility.FeatureList.Feature.JpegExtract))
+                                if (RawFile2.GetType().Name == "JpegFile" && ValteTra.IO.Utility.FeatureList.HasFeature(ValteTra.IO.Utility.FeatureList.Feature.JpegExtract))
                                 {
                                     ExifIFD = SubIFD[k].Find(TiffTagInfo.TiffTagEnum.JPEGInterchangeFormat);
                                     UInt32 Offset = (ExifIFD != null ? ExifIFD.Scalar_UInt32 : 0);
@@ -547,7 +547,7 @@ namespace ValteTra.IO
                                         // Only previews whose frame height is not 1080 are saved.
                                         if (mySOF != null && mySOF.Y != 1080)
                                         {
-                                            String OutputDirectory = (String)(ValteTra.Utility.FeatureList.GetValue(ValteTra.Utility.FeatureList.Feature.OutputDirectory));
+                                            String OutputDirectory = (String)(ValteTra.IO.Utility.FeatureList.GetValue(ValteTra.IO.Utility.FeatureList.Feature.OutputDirectory));
                                             String OutputFilename = Path.GetFileNameWithoutExtension(ValteTra.IO.ImageProperties.Get(ValteTra.IO.ImageProperties.Property._InputFilename));
                                             Int64 OldOrigin = _TiffStream.Origin;
                                             Int64 OldPosition = _TiffStream.Position;

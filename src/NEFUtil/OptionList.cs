@@ -76,7 +76,7 @@ namespace ValteTra.NEFUtil {
         {
             // Enum.Parse is case-sensitive and throws ArgumentException for an unknown name and
             // ArgumentNullException for null. A numeric string such as "3" also parses, giving
-            // Choice3.
+            // H.
             return (Option)Enum.Parse(typeof(Option), vKey);
         }
 
@@ -104,7 +104,7 @@ namespace ValteTra.NEFUtil {
 		protected static bool OptionExists(string vKey)
         {
             bool lOptionExists = false;
-            Option lOption = Option.Choice0;
+            Option lOption = Option.B;
             try
             {
                 // Any parse failure, including a null name, is caught and reported as false.
@@ -153,7 +153,7 @@ namespace ValteTra.NEFUtil {
 		/// <param name="vKey">String value for Option.</param>
 		protected static void ResetOption(string vKey)
         {
-            Option lOption = Option.Choice0;
+            Option lOption = Option.B;
             try
             {
                 // The call to ResetOption is inside the try, so an exception thrown by a
@@ -207,7 +207,7 @@ namespace ValteTra.NEFUtil {
 		/// <exception cref="System.Exception">Generic exception about bad option key.</exception>
 		protected static void SetOption(string vKey, string vValue)
         {
-            Option lOption = Option.Choice0;
+            Option lOption = Option.B;
             try
             {
                 lOption = (Option)Enum.Parse(lOption.GetType(), vKey);
@@ -232,7 +232,7 @@ namespace ValteTra.NEFUtil {
 		private static Dictionary<Option, string> _OptionList = new Dictionary<Option, string>();
 
 		/// <summary>UP FRONT typed Array of which keys are allowed to be set; basically having a reason for an option.</summary>
-		private static Option[] _Settable = { Option.Choice0, Option.Choice1, Option.Choice2, Option.Choice3, Option.Choice4, Option.Choice5, Option.Choice6, Option.Choice7, Option.Choice8, Option.Choice9, Option.Choice10 };
+		private static Option[] _Settable = { Option.B, Option.C, Option.F, Option.H, Option.J, Option.L, Option.M, Option.O, Option.P, Option.S, Option.W };
 
 		#endregion
 
@@ -274,17 +274,17 @@ namespace ValteTra.NEFUtil {
             /// The string overloads parse these names, so renaming a member breaks callers that
             /// pass the old name. Numeric strings map by declaration order.
             /// </summary>
-            Choice0,
-            Choice1,
-            Choice2,
-            Choice3,
-            Choice4,
-            Choice5,
-            Choice6,
-            Choice7,
-            Choice8,
-            Choice9,
-            Choice10
+            B,
+            C,
+            F,
+            H,
+            J,
+            L,
+            M,
+            O,
+            P,
+            S,
+            W
         }
 
 		#endregion

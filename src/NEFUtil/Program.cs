@@ -7,8 +7,8 @@ using System.Windows.Media;
 using System.Text;
 
 using ValteTra.IO;
-using ValteTra.IO.Utility;
-using ValteTra.IO.Statistical;
+using static ValteTra.IO.Utility;
+using static ValteTra.IO.Statistical;
 
 using Histogram = ValteTra.IO.RawData.Histogram;
 using PgmMap = ValteTra.IO.RawData.PgmMap;
