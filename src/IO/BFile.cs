@@ -279,60 +279,13 @@ namespace ValteTra.IO
 	            _TiffStream.Read(ref vValue);
                 _TiffStream.Position = savePosition;
 
-                BitmapFrame bf = null;
                 if (vValue != null)
                 {
                     using (MemoryStream ms = new MemoryStream(vValue))
                     {
                         try
                         {
-                            bf = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
-                            bf.Freeze();
-                            // Bgr32 is converted to Bgra32 so each pixel is one UInt32 in the
-                            // layout B, G, R, A from the low byte up. The stride below assumes 4
-                            // bytes per pixel.
-                            if (bf.Format == PixelFormats.Bgr32)
-                            {
-                                FormatConvertedBitmap oTemp = new FormatConvertedBitmap(bf, System.Windows.Media.PixelFormats.Bgra32, null, 0.0);
-                                oTemp.Freeze();
-                                bf = BitmapFrame.Create(oTemp);
-                            }
-                            else
-                            {
-                                bf = BitmapFrame.Create(bf);
-                            }
-                            bf.Freeze();
-
-                            _Width = (UInt32) bf.PixelWidth;
-                            _Height = (UInt32) bf.PixelHeight;
-                            // Pixels are stored row by row, so the running index i follows the row
-                            // and column loops.
-                            _ImageData = new UInt32[bf.PixelHeight * bf.PixelWidth];
-                            bf.CopyPixels(_ImageData, (bf.PixelWidth * 4), 0);
-                            CreateGrid();
-
-                            int i = 0;
-                            for (int row = 0; row < _Height; row++)
-                            {
-                                for (int col = 0; col < _Width; col++)
-                                {
-                                    RawData.Histogram[] HGs = GetGrid(row, col);
-                                    UInt32 Value = _ImageData[i++];
-
-                                    byte B = (byte) (Value & 0x000000FF);
-                                    byte G = (byte) ((Value & 0x0000FF00) >> 8);
-                                    byte R = (byte) ((Value & 0x00FF0000) >> 16);
-                                    // Luma uses the 0.299/0.587/0.114 weights. The maximum is 255,
-                                    // so the cast to byte cannot overflow.
-                                    byte V = (byte) ((0.299 * R + 0.587 * G + 0.114 * B));
-
-                                    HGs[0].Add(R);
-                                    HGs[1].Add(G);
-                                    HGs[2].Add(B);
-                                    HGs[3].Add(V);
-                                }
-                            }
-                            ComputeGrids();
+                            DecodeGrid(ms);
                         }
                         catch (Exception) {}
                     }
@@ -352,6 +305,60 @@ namespace ValteTra.IO
             }
 
             return (LastError);
+        }
+
+        /// <summary>Decodes the JPEG with WPF and fills the grid; in a method of its own so that
+        /// Read runs where WPF is missing (the caller catches the failure).</summary>
+        private void DecodeGrid(MemoryStream ms)
+        {
+            BitmapFrame bf = null;
+            bf = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+            bf.Freeze();
+            // Bgr32 is converted to Bgra32 so each pixel is one UInt32 in the
+            // layout B, G, R, A from the low byte up. The stride below assumes 4
+            // bytes per pixel.
+            if (bf.Format == PixelFormats.Bgr32)
+            {
+                FormatConvertedBitmap oTemp = new FormatConvertedBitmap(bf, System.Windows.Media.PixelFormats.Bgra32, null, 0.0);
+                oTemp.Freeze();
+                bf = BitmapFrame.Create(oTemp);
+            }
+            else
+            {
+                bf = BitmapFrame.Create(bf);
+            }
+            bf.Freeze();
+
+            _Width = (UInt32) bf.PixelWidth;
+            _Height = (UInt32) bf.PixelHeight;
+            // Pixels are stored row by row, so the running index i follows the row
+            // and column loops.
+            _ImageData = new UInt32[bf.PixelHeight * bf.PixelWidth];
+            bf.CopyPixels(_ImageData, (bf.PixelWidth * 4), 0);
+            CreateGrid();
+
+            int i = 0;
+            for (int row = 0; row < _Height; row++)
+            {
+                for (int col = 0; col < _Width; col++)
+                {
+                    RawData.Histogram[] HGs = GetGrid(row, col);
+                    UInt32 Value = _ImageData[i++];
+
+                    byte B = (byte) (Value & 0x000000FF);
+                    byte G = (byte) ((Value & 0x0000FF00) >> 8);
+                    byte R = (byte) ((Value & 0x00FF0000) >> 16);
+                    // Luma uses the 0.299/0.587/0.114 weights. The maximum is 255,
+                    // so the cast to byte cannot overflow.
+                    byte V = (byte) ((0.299 * R + 0.587 * G + 0.114 * B));
+
+                    HGs[0].Add(R);
+                    HGs[1].Add(G);
+                    HGs[2].Add(B);
+                    HGs[3].Add(V);
+                }
+            }
+            ComputeGrids();
         }
 
         public string ToDump()

@@ -379,7 +379,6 @@ namespace ValteTra.IO
 						bData[index++] = (byte)bVal;
 					}
 				}
-				var bBitmapSource = BitmapSource.Create(vHeader.Width, vHeader.Height, 96, 96, System.Windows.Media.PixelFormats.Gray8, null, bData, vHeader.Width);
 				if (true)
 				{
 					string sInputFilename = ImageProperties.Get(ImageProperties.Property._InputFilename);
@@ -392,13 +391,7 @@ namespace ValteTra.IO
 						// three-letter extension.
 						sFilenameOut = sFilenameOut.Substring(0, sFilenameOut.Length - 4) + ".png";
 						string outputFileName = sPublishPath + "\\" + sFilenameOut;
-						using (FileStream gStream = new FileStream(outputFileName, FileMode.Create))
-						{
-							PngBitmapEncoder gEncoder = new PngBitmapEncoder();
-							gEncoder.Frames.Add(BitmapFrame.Create(bBitmapSource));
-							gEncoder.Save(gStream);
-							gStream.Close();
-						}
+						SavePng(outputFileName, bData, vHeader.Width, vHeader.Height, null);
 					}
 				}
 			}
@@ -430,6 +423,32 @@ namespace ValteTra.IO
 					}
 				}
 				var cmvalues = cmdict.Values;
+				if (true)
+				{
+					string sInputFilename = ImageProperties.Get(ImageProperties.Property._InputFilename);
+					string sPublishPath = Path.GetDirectoryName(sInputFilename);
+					sPublishPath = Path.Combine(sPublishPath, "Publish");
+					if (Directory.Exists(sPublishPath))
+					{
+						string sFilenameOut = Path.GetFileName(sInputFilename);
+						sFilenameOut = sFilenameOut.Substring(0, sFilenameOut.Length - 4) + "_I8.png";
+						string outputFileName = sPublishPath + "\\" + sFilenameOut;
+						SavePng(outputFileName, bData, vHeader.Width, vHeader.Height, cmvalues);
+					}
+				}
+			}
+			Parent = rParent;
+			return;
+		}
+		/// <summary>
+		/// Saves a grey image, or with a colour map (RRGGBB strings) an indexed one, as PNG. WPF is
+		/// named only here, so the reader runs where WPF is missing until a Publish folder exists.
+		/// </summary>
+		private static void SavePng(string outputFileName, byte[] bData, int vWidth, int vHeight, IEnumerable<string> cmvalues)
+		{
+			System.Windows.Media.Imaging.BitmapPalette cmpalette = null;
+			if (cmvalues != null)
+			{
 				var cmlist = new List<System.Windows.Media.Color>(256);
 				foreach (string cmstr in cmvalues)
 				{
@@ -444,30 +463,16 @@ namespace ValteTra.IO
 				{
 					cmlist.Add(System.Windows.Media.Colors.Black);
 				}
-				var cmpalette = new System.Windows.Media.Imaging.BitmapPalette(cmlist); 
-				var bBitmapSource = BitmapSource.Create(vHeader.Width, vHeader.Height, 96, 96, System.Windows.Media.PixelFormats.Indexed8, cmpalette, bData, vHeader.Width);
-				if (true)
-				{
-					string sInputFilename = ImageProperties.Get(ImageProperties.Property._InputFilename);
-					string sPublishPath = Path.GetDirectoryName(sInputFilename);
-					sPublishPath = Path.Combine(sPublishPath, "Publish");
-					if (Directory.Exists(sPublishPath))
-					{
-						string sFilenameOut = Path.GetFileName(sInputFilename);
-						sFilenameOut = sFilenameOut.Substring(0, sFilenameOut.Length - 4) + "_I8.png";
-						string outputFileName = sPublishPath + "\\" + sFilenameOut;
-						using (FileStream gStream = new FileStream(outputFileName, FileMode.Create))
-						{
-							PngBitmapEncoder gEncoder = new PngBitmapEncoder();
-							gEncoder.Frames.Add(BitmapFrame.Create(bBitmapSource));
-							gEncoder.Save(gStream);
-							gStream.Close();
-						}
-					}
-				}
+				cmpalette = new System.Windows.Media.Imaging.BitmapPalette(cmlist); 
 			}
-			Parent = rParent;
-			return;
+			var bBitmapSource = BitmapSource.Create(vWidth, vHeight, 96, 96, cmpalette == null ? System.Windows.Media.PixelFormats.Gray8 : System.Windows.Media.PixelFormats.Indexed8, cmpalette, bData, vWidth);
+			using (FileStream gStream = new FileStream(outputFileName, FileMode.Create))
+			{
+				PngBitmapEncoder gEncoder = new PngBitmapEncoder();
+				gEncoder.Frames.Add(BitmapFrame.Create(bBitmapSource));
+				gEncoder.Save(gStream);
+				gStream.Close();
+			}
 		}
 		/// <summary>
 		/// This builds the predicate for FindIndex: true when an element is at least vTarget.

@@ -318,8 +318,9 @@ namespace ValteTra.IO
         {
             string strDump = "";
 
-            if (Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Metadata))
+            if (Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Metadata) && _NextIFDOffset != 0)
             {
+                strDump += String.Format("{0:X8}: Next TIFF directory", _HeaderOffset + _NextIFDOffset);
             }
 
             return strDump;

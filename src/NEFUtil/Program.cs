@@ -1164,6 +1164,36 @@ namespace ValteTra.NEFUtil
         }
 
 
+        /// <summary>
+        /// Saves the FPN map as an Indexed8 PNG with the colour map's RRGGBB codes. WPF is named only
+        /// here, so ProcessFolder runs where WPF is missing until it reaches this output.
+        /// </summary>
+        static void SavePalettePng(string sOutputFilename, IEnumerable<string> vColorCodes, byte[] oBytes1, int vWidth, int vHeight, int oBytesPerPixel1)
+        {
+            List<System.Windows.Media.Color> Scolors = new List<System.Windows.Media.Color>(256);
+            foreach (string oColorCode in vColorCodes)
+            {
+                byte R = Convert.ToByte(oColorCode.Substring(0, 2), 16);
+                byte G = Convert.ToByte(oColorCode.Substring(2, 2), 16);
+                byte B = Convert.ToByte(oColorCode.Substring(4, 2), 16);
+                Scolors.Add(System.Windows.Media.Color.FromRgb(R, G, B));
+            }
+            // The palette is padded to 256 entries so that every byte value
+            // written to the Indexed8 buffer has a palette colour.
+            while (Scolors.Count < 256)
+            {
+                Scolors.Add(Colors.Black);
+            }
+            BitmapPalette BitmapPalette = new BitmapPalette(Scolors);
+            BitmapSource SbitmapSource = BitmapSource.Create(vWidth, vHeight, 96, 96, System.Windows.Media.PixelFormats.Indexed8, BitmapPalette, oBytes1, (vWidth * oBytesPerPixel1));
+            using (FileStream stream = new FileStream(sOutputFilename, FileMode.Create))
+            {
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(SbitmapSource));
+                encoder.Save(stream);
+            }
+        }
+
         static void ProcessFolder(string vFolder)
         {
             DirectoryInfo oDirectory = new DirectoryInfo(vFolder);
@@ -1833,29 +1863,8 @@ namespace ValteTra.NEFUtil
                                 }
                             }
 
-                            List<System.Windows.Media.Color> Scolors = new List<System.Windows.Media.Color>(256);
-                            foreach (string oColorCode in oColorMap.Values)
-                            {
-                                byte R = Convert.ToByte(oColorCode.Substring(0, 2), 16);
-                                byte G = Convert.ToByte(oColorCode.Substring(2, 2), 16);
-                                byte B = Convert.ToByte(oColorCode.Substring(4, 2), 16);
-                                Scolors.Add(System.Windows.Media.Color.FromRgb(R, G, B));
-                            }
-                            // The palette is padded to 256 entries so that every byte value
-                            // written to the Indexed8 buffer has a palette colour.
-                            while (Scolors.Count < 256)
-                            {
-                                Scolors.Add(Colors.Black);
-                            }
-                            BitmapPalette BitmapPalette = new BitmapPalette(Scolors);
-                            BitmapSource SbitmapSource = BitmapSource.Create((oPixels.GetUpperBound(1) + 1), (oPixels.GetUpperBound(0) + 1), 96, 96, System.Windows.Media.PixelFormats.Indexed8, BitmapPalette, oBytes1, ((oPixels.GetUpperBound(1) + 1) * oBytesPerPixel1));
                             string sOutputFilename = oOutputDirectory + oFileName + ".png";
-                            using (FileStream stream = new FileStream(sOutputFilename, FileMode.Create))
-                            {
-                                PngBitmapEncoder encoder = new PngBitmapEncoder();
-                                encoder.Frames.Add(BitmapFrame.Create(SbitmapSource));
-                                encoder.Save(stream);
-                            }
+                            SavePalettePng(sOutputFilename, oColorMap.Values, oBytes1, (oPixels.GetUpperBound(1) + 1), (oPixels.GetUpperBound(0) + 1), oBytesPerPixel1);
                         } // end color loop
 
 
