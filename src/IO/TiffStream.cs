@@ -27,7 +27,8 @@ namespace ValteTra.IO
         public override bool CanSeek { get { return (_Stream.CanSeek); } }
         public override bool CanWrite { get { return (false); } }
         public override long Length { get { return (_Stream.Length); } }
-        public override long Position { get { return (_Stream.Position - Origin); } set { _Stream.Position = Origin + value; } }
+        // A position past the end stays at the end (a MemoryStream refuses one past 2^31), so the next read fails there.
+        public override long Position { get { return (_Stream.Position - Origin); } set { _Stream.Position = Math.Min(Origin + value, _Stream.Length); } }
 
         public override long Seek(long vOffset, SeekOrigin vSeekOrigin)
         {
