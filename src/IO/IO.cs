@@ -690,16 +690,16 @@ namespace ValteTra.IO
                 // Set Length with tag.
                 nde._NtcTag = _NtcTag;
                 nde._Length = _Length;
-            }
 
-            if (rParent.GetType().Name == "NtcDirectory")
-            {
-                nde.Parent = rParent;
-
-                if (rTiffStream.Position != nextOffset)
+                if (rParent.GetType().Name == "NtcDirectory")
                 {
-                    // Adjust stream to only include this tag.
-                    rTiffStream.Position = nextOffset;
+                    nde.Parent = rParent;
+
+                    if (rTiffStream.Position != nextOffset)
+                    {
+                        // Adjust stream to only include this tag.
+                        rTiffStream.Position = nextOffset;
+                    }
                 }
             }
 

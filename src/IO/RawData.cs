@@ -1105,6 +1105,28 @@ namespace ValteTra.IO
             {
                 _HC = new Histogram[] { new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined) };
             }
+            if (Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Histograms))
+            {
+                _HX = new Histogram[Width][];
+                for (int col = 0; col < Width; ++col) { _HX[col] = new Histogram[] { new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined) }; }
+                _HY = new Histogram[Height][];
+                for (int row = 0; row < Height; ++row) { _HY[row] = new Histogram[] { new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined) }; }
+            }
+            if (Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Histograms) || Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Statistics))
+            {
+                _H1 = new Histogram[] { new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined), new Histogram(BitsPerSample, Signed, Combined) };
+                // The left dark columns, then the right ones; one histogram row per CFA row.
+                uint darkColumns = ActiveLft + (Width - ActiveRht);
+                if (darkColumns > 0)
+                {
+                    _HB = new Histogram[CFARows][];
+                    for (int row = 0; row < _HB.Length; ++row)
+                    {
+                        _HB[row] = new Histogram[darkColumns];
+                        for (int col = 0; col < darkColumns; ++col) { _HB[row][col] = new Histogram(BitsPerSample, Signed, Combined); }
+                    }
+                }
+            }
             if (Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Grid))
             { this.CreateGrid(); }
 
@@ -2104,6 +2126,10 @@ namespace ValteTra.IO
                 // Flagged photosites are overwritten with their neighbours' mean, truncated to
                 // short.
                 _ImageData[row][col] = (short)ave;
+                Tuple<int, int> key = new Tuple<int, int>(row, col);
+                int flagged;
+                IssBadMap.TryGetValue(key, out flagged);
+                IssBadMap[key] = flagged + 1;
             }
 
             #region Here's the code that slaps the PixelCorrected data into the NEF file and destroys any chance of checksuming it
@@ -2514,8 +2540,17 @@ namespace ValteTra.IO
             _Signed = true;
         }
 
+        /// <summary>
+        /// One line for each photosite that IssZScore flagged in the files of the run: its row,
+        /// column, and in how many of the vFileCount files it was flagged.
+        /// </summary>
         public static void DumpIss(uint vFileCount)
         {
+            if (IssBadMap == null) { return; }
+            foreach (KeyValuePair<Tuple<int, int>, int> kv in IssBadMap.OrderBy(x => x.Key.Item1).ThenBy(x => x.Key.Item2))
+            {
+                Console.WriteLine("BADMAP\t{0}\t{1}\t{2}\t{3}", kv.Key.Item1, kv.Key.Item2, kv.Value, vFileCount);
+            }
         }
 
         #endregion
