@@ -80,13 +80,10 @@ namespace ValteTra.IO
                 rTiffStream.ByteOrder = (rTiffDirectory.Parent as TiffHeader).ByteOrder;
                 rTiffStream.Origin = 0;
                 rTiffStream.Position = HeaderOffset + StripOffsets;
+                // Without the maker note's table compressed data cannot be decoded: only the metadata remains.
                 if (vCompression == TiffTagInfo.Compression.Nikon_NEF_Compressed)
                 {
-                    if (oLinearization == null || oLinearization.ValueIsNull)
-                    {
-                        LastError = new FileError("NefData: NEFLinearizationTable missing");
-                    }
-                    else
+                    if (oLinearization != null && !oLinearization.ValueIsNull)
                     {
                         ReadCompressed(rTiffStream, oLinearization.Array_Byte, (rTiffDirectoryMakerNote.Parent as TiffHeader).ByteOrder);
                     }
