@@ -21,30 +21,20 @@ namespace ValteTra.IO
         {
             _HeaderOffset = vHeaderOffset;
 
-            TiffDirectoryEntry ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageWidth);
-            if (ote == null)
+            uint[] vWidth = TiffData.Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageWidth));
+            uint[] vHeight = TiffData.Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageLength));
+            uint[] vStripOffsets = TiffData.Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripOffsets));
+            uint[] vStripByteCounts = TiffData.Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripByteCounts));
+            TiffDirectoryEntry oBits = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.BitsPerSample);
+            TiffDirectoryEntry ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.Compression);
+            if (vWidth == null || vHeight == null || vStripOffsets == null || vStripByteCounts == null || oBits == null || ote == null)
                 return;
-            _Width = ote.Type == TiffDirectoryEntry.TiffDirectoryEntryType.SHORT ? ote.Scalar_UInt16 : ote.Scalar_UInt32;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageLength);
-            if (ote == null)
-                return;
-            _Height = ote.Type == TiffDirectoryEntry.TiffDirectoryEntryType.SHORT ? ote.Scalar_UInt16 : ote.Scalar_UInt32;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.BitsPerSample);
-            if (ote == null)
-                return;
-            _BitsPerSample = ote.Scalar_UInt16;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.Compression);
-            if (ote == null)
-                return;
+            _Width = vWidth[0];
+            _Height = vHeight[0];
+            _StripOffsets = vStripOffsets[0];
+            _StripByteCounts = vStripByteCounts[0];
+            _BitsPerSample = oBits.Scalar_UInt16;
             var vCompression = (TiffTagInfo.Compression)ote.Scalar_UInt16;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripOffsets);
-            if (ote == null)
-                return;
-            _StripOffsets = ote.Type == TiffDirectoryEntry.TiffDirectoryEntryType.SHORT ? ote.Scalar_UInt16 : ote.Scalar_UInt32;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripByteCounts);
-            if (ote == null)
-                return;
-            _StripByteCounts = ote.Type == TiffDirectoryEntry.TiffDirectoryEntryType.SHORT ? ote.Scalar_UInt16 : ote.Scalar_UInt32;
 
             ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.CFARepeatPatternDim);
             TiffDirectoryEntry oPattern = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.CFAPattern);

@@ -24,15 +24,13 @@ namespace ValteTra.IO
         {
             _HeaderOffset = vHeaderOffset;
 
-            TiffDirectoryEntry ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageWidth);
-            if (ote == null)
+            uint[] vWidth = Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageWidth));
+            uint[] vHeight = Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageLength));
+            if (vWidth == null || vHeight == null)
                 return;
-            _Width = ote.Type == TiffDirectoryEntry.TiffDirectoryEntryType.SHORT ? ote.Scalar_UInt16 : ote.Scalar_UInt32;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageLength);
-            if (ote == null)
-                return;
-            _Height = ote.Type == TiffDirectoryEntry.TiffDirectoryEntryType.SHORT ? ote.Scalar_UInt16 : ote.Scalar_UInt32;
-            ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.BitsPerSample);
+            _Width = vWidth[0];
+            _Height = vHeight[0];
+            TiffDirectoryEntry ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.BitsPerSample);
             if (ote == null)
                 return;
             _BitsPerSample = ote.Array_UInt16;
@@ -40,8 +38,8 @@ namespace ValteTra.IO
             if (ote == null)
                 return;
             _SamplesPerPixel = ote.Scalar_UInt16;
-            _StripOffsets = Strips(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripOffsets));
-            _StripByteCounts = Strips(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripByteCounts));
+            _StripOffsets = Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripOffsets));
+            _StripByteCounts = Values(rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.StripByteCounts));
             if (_StripOffsets == null || _StripByteCounts == null || _StripOffsets.Length != _StripByteCounts.Length)
                 return;
 
@@ -56,8 +54,8 @@ namespace ValteTra.IO
             Parent = rTiffDirectory.Parent;
         }
 
-        /// <summary>Strip offsets or counts, as SHORT or LONG values.</summary>
-        static uint[] Strips(TiffDirectoryEntry vEntry)
+        /// <summary>The values of a SHORT or LONG entry (sizes, strip offsets and counts), null when it is missing.</summary>
+        internal static uint[] Values(TiffDirectoryEntry vEntry)
         {
             if (vEntry == null || vEntry.ValueIsNull)
                 return null;
