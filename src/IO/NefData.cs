@@ -172,10 +172,12 @@ namespace ValteTra.IO
                 ushort[] vPoints = new ushort[vCurveSize];
                 if ((LastError = oTable.Read(ref vPoints)) != null)
                     return;
+                for (int i = 0; i < vCurveSize; i++)
+                    vCurve[i * vStep] = vPoints[i];
                 for (int i = 0; i < vMax; i++)
                 {
-                    int j = i / vStep, k = i % vStep;
-                    vCurve[i] = (ushort)((vPoints[j] * (vStep - k) + (k == 0 ? 0 : vPoints[j + 1] * k)) / vStep);
+                    int k = i % vStep;
+                    vCurve[i] = (ushort)((vCurve[i - k] * (vStep - k) + vCurve[i - k + vStep] * k) / vStep);
                 }
                 ushort vSplitRow = 0;
                 oTable.Position = 562;
