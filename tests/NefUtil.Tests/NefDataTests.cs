@@ -69,10 +69,13 @@ namespace NefUtil.Tests
             Assert.Contains("H2", vOut);
         }
 
-        [Fact]
-        public void CompressedDifferencesDecodeThroughTheCurve()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CompressedDifferencesDecodeThroughTheCurve(bool vInterpolated)
         {
-            // 12-bit lossy table (version 0x44 0x10): tree 0, the curve read as it stands, here 2x.
+            // 12-bit lossy tables, tree 0, a curve of 2x: version 0x44 0x10 holds the whole curve;
+            // 0x44 0x20 holds points a step apart (here 0 and 8192, 4096 apart) and the split row at byte 562 (none).
             byte[] vCounts = { 0, 1, 5, 1, 1, 1, 1, 1, 1, 2, 0, 0, 0, 0, 0, 0 };
             byte[] vSymbols = { 5, 4, 3, 6, 2, 7, 1, 0, 8, 9, 11, 10, 12 };
             var oCodes = new Dictionary<int, Tuple<uint, int>>();
@@ -95,10 +98,12 @@ namespace NefUtil.Tests
                     if (c < 2) vRow[(r & 1) * 2 + c] = Pixel(r, c);
                     vCol[c & 1] = Pixel(r, c);
                 }
-            var oTable = new List<byte> { 0x44, 0x10 };
+            var oTable = new List<byte> { 0x44, (byte)(vInterpolated ? 0x20 : 0x10) };
             foreach (short p in vPredictor) oTable.AddRange(BitConverter.GetBytes(p));
-            oTable.AddRange(BitConverter.GetBytes((ushort)4096));
-            for (int i = 0; i < 4096; i++) oTable.AddRange(BitConverter.GetBytes((ushort)(2 * i)));
+            ushort[] vCurve = vInterpolated ? new ushort[] { 0, 8192 } : Enumerable.Range(0, 4096).Select(i => (ushort)(2 * i)).ToArray();
+            oTable.AddRange(BitConverter.GetBytes((ushort)vCurve.Length));
+            foreach (ushort v in vCurve) oTable.AddRange(BitConverter.GetBytes(v));
+            oTable.AddRange(new byte[Math.Max(0, 564 - oTable.Count)]);
 
             string vOut = Run(Nef(34713, oBits.ToArray(), oTable.ToArray()), "+S");
             Assert.Equal(Expected((r, c) => 2 * Pixel(r, c)), Statistics(vOut));
