@@ -286,8 +286,6 @@ namespace ValteTra.IO
             /// <param name="vValue">supplies the value</param>
             public static void SetFeature(Feature vKey, string vValue)
             {
-                // This overload overwrites an existing value, while the object overload keeps the
-                // first one set.
                 if (!HasFeature(vKey)) _FeatureList.Add(vKey, vValue);
                 else _FeatureList[vKey] = vValue;
             }
@@ -296,9 +294,8 @@ namespace ValteTra.IO
             /// <param name="vValue">supplies the value</param>
             public static void SetFeature(Feature vKey, object vValue)
             {
-                // An existing key keeps its value, so repeating an option does not replace a
-                // threshold or ratio already stored.
                 if (!HasFeature(vKey)) _FeatureList.Add(vKey, vValue);
+                else _FeatureList[vKey] = vValue;
             }
             /// <summary>Set a key</summary>
             /// <param name="vKey">supplies the key</param>
@@ -540,7 +537,7 @@ namespace ValteTra.IO
 
                 case ValteTra.NEFUtil.OptionList.Option.L:
                     // === -L disabled?
-                    if (vValue == null) break;
+                    if (vValue == null) ResetFeature(Feature.BlackLevel);
                     else
                     {
                         string ssValue = OptionList.GetValue(key);
@@ -549,8 +546,6 @@ namespace ValteTra.IO
                         if (ssValue != "")
                             try { ddouble = Convert.ToDouble(ssValue); }
                             catch { throw new Exception("Invalid value (" + ssValue + ")"); }
-                        // "-L" leaves any stored level in place, because the disabled case breaks
-                        // without resetting.
                         SetFeature(Feature.BlackLevel, ddouble);
                     }
                     break;

@@ -158,7 +158,14 @@ namespace ValteTra.NEFUtil
                                 // differs from '+', which reports it as invalid.
                                 if (OptionExists(oArgument.ToUpper()))
                                 {
-                                    ResetOption(oArgument.ToUpper());
+                                    try
+                                    {
+                                        ResetOption(GetOption(oArgument.ToUpper()));
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        oFileError = new FileError(e.Message);
+                                    }
                                 }
                             }
                             break;
@@ -1214,6 +1221,7 @@ namespace ValteTra.NEFUtil
             foreach (string oFileType in oFileTypes)
             {
                 FileInfo[] oFileInfos = oDirectory.GetFiles("*." + oFileType, System.IO.SearchOption.TopDirectoryOnly);
+                Array.Sort(oFileInfos, (a, b) => string.CompareOrdinal(a.Name, b.Name));
 
                 // FilesLimit caps how many files are counted across the folder. count keeps rising
                 // only within the one extension being processed.

@@ -62,6 +62,21 @@ namespace NefUtil.Tests
         }
 
         [Fact]
+        public void FolderRunTakesItsFilesInNameOrder()
+        {
+            string d = Cli.NewFolder();
+            string[] vNames = Enumerable.Range(1, 5).SelectMany(i => new[] { "pair0" + i + "a.dng", "pair0" + i + "b.dng" }).ToArray();
+            foreach (string f in vNames.Reverse())
+                File.WriteAllBytes(Path.Combine(d, f), Dng((r, c) => 100 * (f[5] - '0') + (r + c + f[6]) % 5));
+            string vOut = Cli.Run(d, "+Cgain", d);
+            Assert.Equal(vNames.Select(f => Path.Combine(d, f)), Lines(vOut, d));
+            string[] vGain = Lines(vOut, "C_GAINSTAT:");         // each pair's least and greatest values
+            Assert.Equal(5, vGain.Length);
+            for (int i = 1; i <= 5; i++)
+                Assert.Contains("\t" + 100 * i + "\t" + 100 * i + "\t" + 100 * i + "\t" + 100 * i + "\t" + (100 * i + 4) + "\t", vGain[i - 1]);
+        }
+
+        [Fact]
         public void IssCountsEachFlaggedPhotositeOverTheFiles()
         {
             string d = Cli.NewFolder();

@@ -80,6 +80,12 @@ namespace NefUtil.Tests
         /// <summary>Runs NefUtil.exe with the arguments in the folder given; returns what it printed to stdout.</summary>
         public static string Run(string vFolder, params string[] vArguments)
         {
+            return RunWith(null, vFolder, vArguments);
+        }
+
+        /// <summary>Runs NefUtil.exe as Run does, with the NefUtil variable set to vEnvironment.</summary>
+        public static string RunWith(string vEnvironment, string vFolder, params string[] vArguments)
+        {
             var oStart = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NefUtil.exe") + "\" "
                 + string.Join(" ", vArguments.Select(a => "\"" + a + "\"")))
             {
@@ -87,6 +93,7 @@ namespace NefUtil.Tests
             };
             oStart.EnvironmentVariables["MONO_IOMAP"] = "all";
             oStart.EnvironmentVariables.Remove("NefUtil");
+            if (vEnvironment != null) oStart.EnvironmentVariables["NefUtil"] = vEnvironment;
             using (var p = Process.Start(oStart))
             {
                 var oError = p.StandardError.ReadToEndAsync();
