@@ -220,10 +220,10 @@ namespace ValteTra.IO
 		{
 			get
 			{
-				// Major version sits in the top byte and minor in the next; for example 0x02100000
-				// prints as "2.16".
+				// Major version sits in the top byte, minor and bug-fix in the nibbles of the next;
+				// for example 0x02100000 prints as "2.1.0".
 				UInt32 u = _version >> 24;
-				return u.ToString() + "." + ((_version >> 16) & 0xFF).ToString();
+				return u.ToString() + "." + ((_version >> 20) & 0xF).ToString() + "." + ((_version >> 16) & 0xF).ToString();
 			}
 		}
 		/// <summary>

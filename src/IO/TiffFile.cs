@@ -67,10 +67,8 @@ namespace ValteTra.IO
                         break;
                     }
                 }
-                // A failed scan is detected by the stream position having reached the end, not by
-                // LastError. The search loop can exit with LastError still holding the error from
-                // the last try.
-                if (_TiffStream.Position >= (long)_TiffStream.Length)
+                // A failed scan is detected by the last header read failing (or none being made).
+                if (rMainHeader == null || rMainHeader.LastError != null)
                 {
                     LastError = new FileError("Could not locate a TiffHeader");
                     goto TiffFile_Read_Exit;
@@ -207,7 +205,7 @@ namespace ValteTra.IO
                                         // check. For example, 0xFFFFFF00 + 0x200 would wrap in 32
                                         // bits but exceeds the length in 64. A missing tag gives
                                         // zero, which skips the extraction.
-                                        if (Offset != 0 && Length != 0 && (Int64)Offset + (Int64)Length <= (Int64)_TiffStream.Length)
+                                        if (Offset != 0 && Length != 0 && (Int64)rSubHeader.HeaderOffset + (Int64)Offset + (Int64)Length <= (Int64)_TiffStream.Length)
                                         {
                                             String OutputDirectory = (String)(ValteTra.IO.Utility.FeatureList.GetValue(ValteTra.IO.Utility.FeatureList.Feature.OutputDirectory));
                                             String OutputFilename = Path.GetFileNameWithoutExtension(ValteTra.IO.ImageProperties.Get(ValteTra.IO.ImageProperties.Property._InputFilename));
@@ -217,7 +215,7 @@ namespace ValteTra.IO
                                             // was left.
                                             Int64 OldOrigin = _TiffStream.Origin;
                                             Int64 OldPosition = _TiffStream.Position;
-                                            _TiffStream.Origin = rMainHeader.HeaderOffset;
+                                            _TiffStream.Origin = rSubHeader.HeaderOffset;
                                             _TiffStream.Position = Offset;
                                             Buffer = new Byte[Length];
                                             if ((LastError = _TiffStream.Read(ref Buffer)) == null)

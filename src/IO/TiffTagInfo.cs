@@ -217,6 +217,27 @@ namespace ValteTra.IO
             return e.Type + "[" + e.Count + "]";
         }
 
+        /// <summary>Nikon ISO: two SHORTs, the second being the ISO.</summary>
+        public static string NikonISOProc(ref TiffDirectoryEntry rTiffDirectoryEntry, object vObject)
+        {
+            return rTiffDirectoryEntry.Array_UInt16[1].ToString();
+        }
+
+        /// <summary>Nikon ISOInfo: its first byte v gives the ISO as 100 * 2^(v/12 - 5), rounded.</summary>
+        public static string NikonISOInfoProc(ref TiffDirectoryEntry rTiffDirectoryEntry, object vObject)
+        {
+            return Math.Round(100 * Math.Pow(2, rTiffDirectoryEntry.Array_Byte[0] / 12.0 - 5)).ToString();
+        }
+
+        /// <summary>Nikon AFInfo2: its ASCII version as FlashInfoProc prints one ("v01.00"), a space,
+        /// then the values after the version joined with ','.</summary>
+        public static string NikonAFInfo2Proc(ref TiffDirectoryEntry rTiffDirectoryEntry, object vObject)
+        {
+            byte[] b = rTiffDirectoryEntry.Array_Byte;
+            string v = System.Text.Encoding.ASCII.GetString(b, 0, 4);
+            return "v" + v.Substring(0, 2) + "." + v.Substring(2) + " " + string.Join(",", b.Skip(4));
+        }
+
         #region Tables
 
         /// <summary>A table of every member of a tag enum, named as the member, with the decoders given by tag.</summary>
@@ -260,6 +281,9 @@ namespace ValteTra.IO
             Info(NikonTagEnum.ShotInfo, CameraData.CameraDataProc),
             Info(NikonTagEnum.LensData, LensData.LensDataProc),
             Info(NikonTagEnum.FlashInfo, FlashInfo.FlashInfoProc),
+            Info(NikonTagEnum.ISO, NikonISOProc),
+            Info(NikonTagEnum.ISOInfo, NikonISOInfoProc),
+            Info(NikonTagEnum.AFInfo2, NikonAFInfo2Proc),
         }.ToDictionary(x => (int)x.Tag));
 
         public static TiffTagInfo[] Panasonic = Table(typeof(PanasonicTagEnum));
