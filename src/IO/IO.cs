@@ -285,11 +285,12 @@ namespace ValteTra.IO
                 return;
             }
 
-            // Add the Active Area, if applicable.
+            // Add the Active Area, if applicable: the Default Crop Origin counts from its top-left corner.
             tde = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ActiveArea);
             if (tde != null)
             {
                 ActiveRangeSet(tde.Array_UInt32[1], tde.Array_UInt32[3], tde.Array_UInt32[0], tde.Array_UInt32[2]);
+                CropOriginSet(VisibleLft + ActiveLft, VisibleTop + ActiveTop);
             }
 
             // Get the Strip-Data.

@@ -410,8 +410,8 @@ namespace ValteTra.IO
 					for (int j = 0; j < vHeader.Width; j++)
 					{
 						double bVal = _ImageData[i][j] / (double)ushort.MaxValue;
-						// The gain here is 8, so full scale maps to -4..+4 around mid-grey.
-						bVal = (bVal - 0.50) * 8;
+						// FPN writes 32768 * (1 + z/8), so full scale maps back to z -8..+8.
+						bVal = (bVal - 0.50) * 16;
 						// The value is quantised to steps of 1/cmwidth. Example: 0.437 with
 						// cmwidth 10 becomes 0.4.
 						bVal = (Math.Round(bVal * cmwidth, 0)) / cmwidth;

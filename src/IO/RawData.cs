@@ -409,8 +409,6 @@ namespace ValteTra.IO
                 double[] S = new double[3];
 
                 S[0] = vData.Length;
-                // Min and Max start from the first element and are not recombined in the pooled
-                // constructor below.
                 _Min = _Max = vData[0];
                 double X;
                 foreach (double v in vData)
@@ -436,6 +434,8 @@ namespace ValteTra.IO
                 _Max = pS[0].Max;
                 foreach (Statistics s in pS)
                 {
+                    _Min = Math.Min(_Min, s.Min);
+                    _Max = Math.Max(_Max, s.Max);
                     S[0] += s.Count;
                     S[1] += s.Count * s.Ave;
                     S[2] += s.Count * s.Std * s.Std;
@@ -886,7 +886,7 @@ namespace ValteTra.IO
                 if (_Min > vValue) { _Min = vValue; }
                 if (_Max < vValue) { _Max = vValue; }
                 _TotalCount++;
-                Sum[0]++; Sum[1] += vValue; Sum[2] += vValue * vValue;
+                Sum[0]++; Sum[1] += vValue; Sum[2] += (double)vValue * vValue;
             }
 
             public void Clear()
@@ -1948,9 +1948,8 @@ namespace ValteTra.IO
             string issThreshhold = (string)Utility.FeatureList.Value(Utility.FeatureList.Feature.C_ISS);
             string[] split = issThreshhold.Split(new char[] { ',' });
 
-            // Split always returns at least one element, so the default of 8 is never used; an
-            // empty setting makes double.Parse throw.
-            double threshhold = split.Length >= 1 ? double.Parse(split[0]) : 8;
+            // An empty setting takes the default of 8.
+            double threshhold = split[0] != "" ? double.Parse(split[0]) : 8;
 
             double issNoise = double.NaN;
             double issAdjust = double.NaN;

@@ -1600,10 +1600,10 @@ namespace ValteTra.NEFUtil
                                             oUpper++;
                                         }
                                     }
-                                    // The cast to ushort truncates the value, and it only stays in
-                                    // range because ComputeZPixel clamps its output to 0..65536. A
-                                    // z-score of exactly +8 gives 65536, which wraps.
-                                    oPixels[row, col] = (ushort)f;
+                                    // The cast to ushort truncates the value; it is clamped to 65535
+                                    // first, since ComputeZPixel gives up to 65536 and the shading
+                                    // division can push it further.
+                                    oPixels[row, col] = (ushort)Math.Min(f, 65535);
                                     rowHistogram.Add(f);
                                     colHistograms[row].Add(f);
                                     rowHistograms[col].Add(f);

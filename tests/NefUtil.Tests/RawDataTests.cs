@@ -6,23 +6,24 @@ using T = NefUtil.Tests.TiffBuilder;
 
 namespace NefUtil.Tests
 {
-    /// <summary>DNGs with dark bands: an 80x40 frame whose active area is rows 4..36 and columns 8..76.</summary>
+    /// <summary>DNGs with dark bands: an 80x40 frame whose active area is rows 4..36 and columns 8..76,
+    /// and whose default crop starts 2,2 into it (other sizes keep the 4-photosite bands at the bottom and right).</summary>
     public class RawDataTests
     {
         const int W = 80, H = 40, Top = 4, Left = 8, Bottom = 36, Right = 76;
 
         static bool Dark(int r, int c) { return r < Top || r >= Bottom || c < Left || c >= Right; }
 
-        static byte[] Dng(Func<int, int, int> vPixel)
+        static byte[] Dng(Func<int, int, int> vPixel, int w = W, int h = H)
         {
             var t = new T();
-            byte[] vStrip = Enumerable.Range(0, W * H).SelectMany(i => BitConverter.GetBytes((ushort)vPixel(i / W, i % W))).ToArray();
+            byte[] vStrip = Enumerable.Range(0, w * h).SelectMany(i => BitConverter.GetBytes((ushort)vPixel(i / w, i % w))).ToArray();
             uint vOffset = t.Add(vStrip);
-            return t.Finish(t.Ifd(T.Long(256, W), T.Long(257, H), T.Short(258, 16), T.Short(259, 1), T.Short(262, 32803),
+            return t.Finish(t.Ifd(T.Long(256, (uint)w), T.Long(257, (uint)h), T.Short(258, 16), T.Short(259, 1), T.Short(262, 32803),
                 T.Ascii(271, "NIKON CORPORATION"), T.Ascii(272, "NIKON D4"), T.Long(273, vOffset), T.Short(277, 1),
-                T.Long(278, H), T.Long(279, (uint)vStrip.Length), T.Short(33421, 2, 2), T.Bytes(33422, 1, new byte[] { 0, 1, 1, 2 }),
-                T.Short(34855, 100), T.Short(50717, 4095), T.Short(50719, 10, 6), T.Short(50720, 60, 28),
-                T.Long(50829, Top, Left, Bottom, Right)));
+                T.Long(278, (uint)h), T.Long(279, (uint)vStrip.Length), T.Short(33421, 2, 2), T.Bytes(33422, 1, new byte[] { 0, 1, 1, 2 }),
+                T.Short(34855, 100), T.Short(50717, 4095), T.Short(50719, 2, 2), T.Short(50720, (ushort)(w - 20), (ushort)(h - 12)),
+                T.Long(50829, Top, Left, (uint)h - 4, (uint)w - 4)));
         }
 
         static int Frame(int r, int c) { return Dark(r, c) ? 60 + (c % 2) * 4 : 1000 + (r + c) % 3; }
@@ -62,6 +63,39 @@ namespace NefUtil.Tests
         }
 
         [Fact]
+        public void VisibleWindowCountsFromTheActiveArea()
+        {
+            // Photosites of the active area outside the crop (rows 6..34, columns 10..70) are 2000.
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "crop.dng"), Dng((r, c) => Dark(r, c) || (r >= 6 && r < 34 && c >= 10 && c < 70) ? Frame(r, c) : 2000));
+            string vOut = Cli.Run(d, "+S", Path.Combine(d, "crop.dng"));
+            Assert.StartsWith("STATH2:\tNIKON D4\t12\t100\t1000\t1000\t1000\t1000\t1002\t1002\t1002\t1002\t", Lines(vOut, "STATH2:").Single());
+        }
+
+        [Fact]
+        public void BadPhotositeGateLooksAtEveryPlane()
+        {
+            string d = Cli.NewFolder();
+            // Red and green are quiet; blue alternates 100 and 1900 (mean to noise about 1).
+            File.WriteAllBytes(Path.Combine(d, "noisy.dng"), Dng((r, c) => r % 2 == 1 && c % 2 == 1 ? ((r + c) / 2 % 2 == 0 ? 100 : 1900) : 1000 + (r + c) % 3, 420, 320));
+            Assert.Contains("The image quality is not good enough to perform bad photosite detection.", Cli.Run(d, "+B", Path.Combine(d, "noisy.dng")));
+        }
+
+        [Fact]
+        public void FpnClampsAHotPhotositeToWhite()
+        {
+            // Two frames lit more towards the bottom, one hot photosite where the shading fit is below 1.
+            string d = Cli.NewFolder();
+            foreach (string f in new[] { "a.dng", "b.dng" })
+                File.WriteAllBytes(Path.Combine(d, f), Dng((r, c) => r == 100 && c == 280 ? 4000 : 1000 + r + (7 * r + 3 * c) % 11, 560, 360));
+            Cli.Run(d, "+Cfpn", d);
+            int[] vPixels = File.ReadLines(Path.Combine(d, "FPN_4.pgm")).Where(l => !l.StartsWith("#")).Skip(1)
+                .SelectMany(l => l.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)).Select(int.Parse).ToArray();
+            Assert.Equal(256 * 256, vPixels.Length);
+            Assert.Equal(65535, vPixels.Max());
+        }
+
+        [Fact]
         public void FolderRunTakesItsFilesInNameOrder()
         {
             string d = Cli.NewFolder();
@@ -82,7 +116,7 @@ namespace NefUtil.Tests
             string d = Cli.NewFolder();
             File.WriteAllBytes(Path.Combine(d, "a.dng"), Dng((r, c) => r == 20 && c == 30 ? 3000 : r == 10 && c == 40 ? 3000 : Frame(r, c)));
             File.WriteAllBytes(Path.Combine(d, "b.dng"), Dng((r, c) => r == 20 && c == 30 ? 3000 : Frame(r, c)));
-            string vOut = Cli.Run(d, "+Ciss8", d);
+            string vOut = Cli.Run(d, "+Ciss", d);
             Assert.Contains("BADMAP\t20\t30\t2\t2", vOut);
             Assert.Contains("BADMAP\t10\t40\t1\t2", vOut);
         }
