@@ -281,14 +281,6 @@ namespace ValteTra.IO
                 if (HasFeature(vKey)) _FeatureList.Remove(vKey);
 
             }
-            /// <summary>Set a key with a string value</summary>
-            /// <param name="vKey">supplies the key</param>
-            /// <param name="vValue">supplies the value</param>
-            public static void SetFeature(Feature vKey, string vValue)
-            {
-                if (!HasFeature(vKey)) _FeatureList.Add(vKey, vValue);
-                else _FeatureList[vKey] = vValue;
-            }
             /// <summary>Set a key with an opaque value</summary>
             /// <param name="vKey">supplies the key</param>
             /// <param name="vValue">supplies the value</param>
@@ -301,8 +293,7 @@ namespace ValteTra.IO
             /// <param name="vKey">supplies the key</param>
             public static void SetFeature(Feature vKey)
             {
-                // The null cast binds to the string overload, so this flag form overwrites any
-                // value already stored for the key.
+                // The flag form stores null, overwriting any value already stored for the key.
                 SetFeature(vKey, null);
             }
             /// <summary>Return value associated with key</summary>
