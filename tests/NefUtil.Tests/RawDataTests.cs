@@ -14,16 +14,16 @@ namespace NefUtil.Tests
 
         static bool Dark(int r, int c) { return r < Top || r >= Bottom || c < Left || c >= Right; }
 
-        static byte[] Dng(Func<int, int, int> vPixel, int w = W, int h = H)
+        static byte[] Dng(Func<int, int, int> vPixel, int vWidth = W, int vHeight = H)
         {
             var t = new T();
-            byte[] vStrip = Enumerable.Range(0, w * h).SelectMany(i => BitConverter.GetBytes((ushort)vPixel(i / w, i % w))).ToArray();
+            byte[] vStrip = Enumerable.Range(0, vWidth * vHeight).SelectMany(i => BitConverter.GetBytes((ushort)vPixel(i / vWidth, i % vWidth))).ToArray();
             uint vOffset = t.Add(vStrip);
-            return t.Finish(t.Ifd(T.Long(256, (uint)w), T.Long(257, (uint)h), T.Short(258, 16), T.Short(259, 1), T.Short(262, 32803),
+            return t.Finish(t.Ifd(T.Long(256, (uint)vWidth), T.Long(257, (uint)vHeight), T.Short(258, 16), T.Short(259, 1), T.Short(262, 32803),
                 T.Ascii(271, "NIKON CORPORATION"), T.Ascii(272, "NIKON D4"), T.Long(273, vOffset), T.Short(277, 1),
-                T.Long(278, (uint)h), T.Long(279, (uint)vStrip.Length), T.Short(33421, 2, 2), T.Bytes(33422, 1, new byte[] { 0, 1, 1, 2 }),
-                T.Short(34855, 100), T.Short(50717, 4095), T.Short(50719, 2, 2), T.Short(50720, (ushort)(w - 20), (ushort)(h - 12)),
-                T.Long(50829, Top, Left, (uint)h - 4, (uint)w - 4)));
+                T.Long(278, (uint)vHeight), T.Long(279, (uint)vStrip.Length), T.Short(33421, 2, 2), T.Bytes(33422, 1, new byte[] { 0, 1, 1, 2 }),
+                T.Short(34855, 100), T.Short(50717, 4095), T.Short(50719, 2, 2), T.Short(50720, (ushort)(vWidth - 20), (ushort)(vHeight - 12)),
+                T.Long(50829, Top, Left, (uint)vHeight - 4, (uint)vWidth - 4)));
         }
 
         static int Frame(int r, int c) { return Dark(r, c) ? 60 + (c % 2) * 4 : 1000 + (r + c) % 3; }
