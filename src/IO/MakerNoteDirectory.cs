@@ -56,10 +56,6 @@ namespace ValteTra.IO
         /// one table, the shutter count's four bytes XORed key the other.</summary>
         internal void NikonDecrypt()
         {
-            if (_TiffDirectoryEntry == null)                // The entry count could not be read
-            {
-                return;
-            }
             TiffDirectoryEntry oSerial = Find(TiffTagInfo.NikonTagEnum.SerialNumber);
             TiffDirectoryEntry oCount = Find(TiffTagInfo.NikonTagEnum.ShutterCount);
             if (oSerial == null || oSerial.ValueIsNull || oCount == null || oCount.ValueIsNull)

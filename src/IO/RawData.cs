@@ -1372,7 +1372,7 @@ namespace ValteTra.IO
         {
             string result = "";
 
-            if (_BadPhotosites != null)
+            if (_BadPhotosites != null && _BadPhotosites.Length != 0)
             {
                 // Highest z-score first; see the sort in DetectBadPhotosites.
                 for (int n = _BadPhotosites.GetUpperBound(0); n >= 0; --n)

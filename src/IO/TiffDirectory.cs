@@ -37,7 +37,7 @@ namespace ValteTra.IO
             private set { _NextIFDOffset = value; }
         }
 
-        protected TiffDirectoryEntry[] _TiffDirectoryEntry;
+        protected TiffDirectoryEntry[] _TiffDirectoryEntry = new TiffDirectoryEntry[0];
 
         protected TiffDirectory()
         { }
