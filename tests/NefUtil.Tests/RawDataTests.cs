@@ -63,6 +63,78 @@ namespace NefUtil.Tests
         }
 
         [Fact]
+        public void BadPhotositesAreListedOrNoneIsReported()
+        {
+            // 9x9 CFA cells to a grid cell: a photosite 400 above the rest of its cell stands at z = sqrt 80.
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "clean.dng"), Dng((r, c) => 1000 + (r + c) % 3, 822, 814));
+            File.WriteAllBytes(Path.Combine(d, "hot.dng"), Dng((r, c) => r == 401 && c == 400 ? 1400 : 1000 + (r + c) % 3, 822, 814));
+            Assert.Contains("No bad photosites", Cli.Run(d, "+B", Path.Combine(d, "clean.dng")));
+            string vOut = Cli.Run(d, "+B", Path.Combine(d, "hot.dng"));
+            Assert.Equal("Bad photosite:   1400  400  401  8.9 Gr 1006", Lines(vOut, "Bad photosite:").Single());
+            Assert.DoesNotContain("No bad photosites", vOut);
+        }
+
+        [Fact]
+        public void GridGivesEachCellsMeanAndSpreadPerPlane()
+        {
+            // 4x4 CFA cells to a grid cell, 51x45 cells that fill the visible window (rows 6..366, columns 10..418);
+            // cell i, j holds 1000 + 10i + j, and 2 more on every other CFA row: mean 1001 + 10i + j, spread 1.
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "grid.dng"), Dng((r, c) => 1000 + 10 * ((r - 6) / 8) + (c - 10) / 8 + 2 * (r / 2 % 2), 428, 372));
+            var oPlanesRows = Enumerable.Range(0, 4).SelectMany(p => Enumerable.Range(0, 45).Select(i => new { p, i })).ToArray();
+            string[] vExpected = oPlanesRows.Select(x => "100\t" + x.p + "\t" + x.i + string.Concat(Enumerable.Range(0, 51).Select(j => "\t" + (1001 + 10 * x.i + j) + ".000")))
+                .Concat(oPlanesRows.Select(x => "100\t" + x.p + "\t" + x.i + string.Concat(Enumerable.Repeat("\t1.000", 51)))).ToArray();
+            Assert.Equal(vExpected, Lines(Cli.Run(d, "+Cgrid", Path.Combine(d, "grid.dng")), "100\t"));
+        }
+
+        [Fact]
+        public void PdrFindsTheSignalWhereNoiseCrossesItsTarget()
+        {
+            // Cell i, j of the same grid has signal 2i + j + 5 and noise 1; the target signal to noise is
+            // 20 / (360 / 800), so each plane has 12 - log2(44.44) = 6.53 stops.
+            string d = Cli.NewFolder();
+            string o = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "pdr.dng"), Dng((r, c) => 2 * ((r + 2) / 8) + (c + 6) / 8 + 2 * (r / 2 % 2), 428, 372));
+            string vLine = "STATPDR:\tNIKON D4\t12\t100\t6.53\t6.53\t6.53\t6.53\t6.53";
+            Assert.Equal(vLine, Lines(Cli.Run(d, "+Cpdr", "+O" + o, Path.Combine(d, "pdr.dng")), "STATPDR").Single());
+            Assert.Equal(vLine + "\r\n", File.ReadAllText(Path.Combine(o, "C_PDR.txt")));
+        }
+
+        [Fact]
+        public void PtcKeepsTheSignalAndNoiseOfEachFrame()
+        {
+            // Two flat frames, higher on every other CFA row: signal 101 with noise 1, and 402 with noise 2.
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "a.dng"), Dng((r, c) => 100 + 2 * (r / 2 % 2), 428, 372));
+            File.WriteAllBytes(Path.Combine(d, "b.dng"), Dng((r, c) => 400 + 4 * (r / 2 % 2), 428, 372));
+            Assert.Equal(Enumerable.Range(0, 4).SelectMany(p => new[] { "PTC:\tNIKON D4\t12\t100\t" + p + "\t101.00\t1.00", "PTC:\tNIKON D4\t12\t100\t" + p + "\t402.00\t2.00" }),
+                Lines(Cli.Run(d, "+Cptc", d), "PTC:"));
+        }
+
+        [Fact]
+        public void ScComparesRowAndColumnMeansWithThePhotositeSpread()
+        {
+            // Every other CFA row is 2 higher: photosite spread 1; the means of 256 rows spread 1, 16 times
+            // what noise alone gives, and the column means are all equal.
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "sc.dng"), Dng((r, c) => 1000 + 2 * (r / 2 % 2), 540, 530));
+            Assert.Equal("SC\tNIKON D4\t12\t100\t1.000\t1.000\t1.000\t1.000\t0.000\t0.000\t0.000\t0.000\t16.000\t16.000\t16.000\t16.000\t1.000\t0.000\t16.000",
+                Lines(Cli.Run(d, "+Csc", Path.Combine(d, "sc.dng")), "SC\t").Single());
+        }
+
+        [Fact]
+        public void WriteCopiesTheFrameWithColumn4391Mended()
+        {
+            Func<int, int, int> f = (r, c) => c == 4391 ? 3000 : 100 + r + c % 7;
+            string d = Cli.NewFolder();
+            string o = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "w.dng"), Dng(f, 4400, 16));
+            Cli.Run(d, "+W_copy", "+O" + o, Path.Combine(d, "w.dng"));
+            Assert.Equal(Dng((r, c) => c == 4391 ? (f(r, 4389) + f(r, 4393)) / 2 : f(r, c), 4400, 16), File.ReadAllBytes(Path.Combine(o, "w_copy.dng")));
+        }
+
+        [Fact]
         public void VisibleWindowCountsFromTheActiveArea()
         {
             // Photosites of the active area outside the crop (rows 6..34, columns 10..70) are 2000.
