@@ -43,7 +43,7 @@ namespace NefUtil.Tests
         /// <summary>The STATH2 line: count, range, mean and deviation of each plane.</summary>
         static string Statistics(string vOut)
         {
-            return vOut.Split('\n').First(l => l.StartsWith("STATH2")).Trim();
+            return Cli.Lines(vOut, "STATH2").First().Trim();
         }
 
         static string Expected(Func<int, int, int> f)

@@ -35,31 +35,26 @@ namespace NefUtil.Tests
             return Cli.Run(d, vOptions.Concat(new[] { Path.Combine(d, "test.dng") }).ToArray());
         }
 
-        static string[] Lines(string vOut, string vLabel)
-        {
-            return vOut.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).Where(l => l.StartsWith(vLabel)).ToArray();
-        }
-
         [Fact]
         public void ColumnAndRowStatisticsCoverEveryColumnAndRow()
         {
             string vOut = Run("+H", "+S1");
-            Assert.NotEmpty(Lines(vOut, "STATHCOL"));
-            Assert.NotEmpty(Lines(vOut, "STATHROW"));
+            Assert.NotEmpty(Cli.Lines(vOut, "STATHCOL"));
+            Assert.NotEmpty(Cli.Lines(vOut, "STATHROW"));
         }
 
         [Fact]
         public void DarkBandsGiveTheDarkAreaLines()
         {
             string vOut = Run("+H", "+S");
-            string vH1 = Lines(vOut, "STATH1:").Single();
+            string vH1 = Cli.Lines(vOut, "STATH1:").Single();
             Assert.EndsWith("\t60\t60\t64\t64\t60\t60\t64\t64\t60.000\t60.000\t64.000\t64.000\t0.000\t0.000\t0.000\t0.000", vH1);
-            string[] vHB = Lines(vOut, "STATHB:");                  // one line for each CFA row and dark column
+            string[] vHB = Cli.Lines(vOut, "STATHB:");                  // one line for each CFA row and dark column
             Assert.Equal(2 * (Left + W - Right), vHB.Length);
             Assert.EndsWith("\t0\t0\t60\t60\t60.000\t0.000", vHB[0]);
             Assert.EndsWith("\t1\t11\t64\t64\t64.000\t0.000", vHB[vHB.Length - 1]);
-            Assert.NotEmpty(Lines(vOut, "H1"));
-            Assert.NotEmpty(Lines(vOut, "HB"));
+            Assert.NotEmpty(Cli.Lines(vOut, "H1"));
+            Assert.NotEmpty(Cli.Lines(vOut, "HB"));
         }
 
         [Fact]
@@ -71,7 +66,7 @@ namespace NefUtil.Tests
             File.WriteAllBytes(Path.Combine(d, "hot.dng"), Dng((r, c) => r == 401 && c == 400 ? 1400 : 1000 + (r + c) % 3, 822, 814));
             Assert.Contains("No bad photosites", Cli.Run(d, "+B", Path.Combine(d, "clean.dng")));
             string vOut = Cli.Run(d, "+B", Path.Combine(d, "hot.dng"));
-            Assert.Equal("Bad photosite:   1400  400  401  8.9 Gr 1006", Lines(vOut, "Bad photosite:").Single());
+            Assert.Equal("Bad photosite:   1400  400  401  8.9 Gr 1006", Cli.Lines(vOut, "Bad photosite:").Single());
             Assert.DoesNotContain("No bad photosites", vOut);
         }
 
@@ -85,7 +80,7 @@ namespace NefUtil.Tests
             var oPlanesRows = Enumerable.Range(0, 4).SelectMany(p => Enumerable.Range(0, 45).Select(i => new { p, i })).ToArray();
             string[] vExpected = oPlanesRows.Select(x => "100\t" + x.p + "\t" + x.i + string.Concat(Enumerable.Range(0, 51).Select(j => "\t" + (1001 + 10 * x.i + j) + ".000")))
                 .Concat(oPlanesRows.Select(x => "100\t" + x.p + "\t" + x.i + string.Concat(Enumerable.Repeat("\t1.000", 51)))).ToArray();
-            Assert.Equal(vExpected, Lines(Cli.Run(d, "+Cgrid", Path.Combine(d, "grid.dng")), "100\t"));
+            Assert.Equal(vExpected, Cli.Lines(Cli.Run(d, "+Cgrid", Path.Combine(d, "grid.dng")), "100\t"));
         }
 
         [Fact]
@@ -97,7 +92,7 @@ namespace NefUtil.Tests
             string o = Cli.NewFolder();
             File.WriteAllBytes(Path.Combine(d, "pdr.dng"), Dng((r, c) => 2 * ((r + 2) / 8) + (c + 6) / 8 + 2 * (r / 2 % 2), 428, 372));
             string vLine = "STATPDR:\tNIKON D4\t12\t100\t6.53\t6.53\t6.53\t6.53\t6.53";
-            Assert.Equal(vLine, Lines(Cli.Run(d, "+Cpdr", "+O" + o, Path.Combine(d, "pdr.dng")), "STATPDR").Single());
+            Assert.Equal(vLine, Cli.Lines(Cli.Run(d, "+Cpdr", "+O" + o, Path.Combine(d, "pdr.dng")), "STATPDR").Single());
             Assert.Equal(vLine + "\r\n", File.ReadAllText(Path.Combine(o, "C_PDR.txt")));
         }
 
@@ -109,7 +104,7 @@ namespace NefUtil.Tests
             File.WriteAllBytes(Path.Combine(d, "a.dng"), Dng((r, c) => 100 + 2 * (r / 2 % 2), 428, 372));
             File.WriteAllBytes(Path.Combine(d, "b.dng"), Dng((r, c) => 400 + 4 * (r / 2 % 2), 428, 372));
             Assert.Equal(Enumerable.Range(0, 4).SelectMany(p => new[] { "PTC:\tNIKON D4\t12\t100\t" + p + "\t101.00\t1.00", "PTC:\tNIKON D4\t12\t100\t" + p + "\t402.00\t2.00" }),
-                Lines(Cli.Run(d, "+Cptc", d), "PTC:"));
+                Cli.Lines(Cli.Run(d, "+Cptc", d), "PTC:"));
         }
 
         [Fact]
@@ -120,7 +115,7 @@ namespace NefUtil.Tests
             string d = Cli.NewFolder();
             File.WriteAllBytes(Path.Combine(d, "sc.dng"), Dng((r, c) => 1000 + 2 * (r / 2 % 2), 540, 530));
             Assert.Equal("SC\tNIKON D4\t12\t100\t1.000\t1.000\t1.000\t1.000\t0.000\t0.000\t0.000\t0.000\t16.000\t16.000\t16.000\t16.000\t1.000\t0.000\t16.000",
-                Lines(Cli.Run(d, "+Csc", Path.Combine(d, "sc.dng")), "SC\t").Single());
+                Cli.Lines(Cli.Run(d, "+Csc", Path.Combine(d, "sc.dng")), "SC\t").Single());
         }
 
         [Fact]
@@ -141,7 +136,7 @@ namespace NefUtil.Tests
             string d = Cli.NewFolder();
             File.WriteAllBytes(Path.Combine(d, "crop.dng"), Dng((r, c) => Dark(r, c) || (r >= 6 && r < 34 && c >= 10 && c < 70) ? Frame(r, c) : 2000));
             string vOut = Cli.Run(d, "+S", Path.Combine(d, "crop.dng"));
-            Assert.StartsWith("STATH2:\tNIKON D4\t12\t100\t1000\t1000\t1000\t1000\t1002\t1002\t1002\t1002\t", Lines(vOut, "STATH2:").Single());
+            Assert.StartsWith("STATH2:\tNIKON D4\t12\t100\t1000\t1000\t1000\t1000\t1002\t1002\t1002\t1002\t", Cli.Lines(vOut, "STATH2:").Single());
         }
 
         [Fact]
@@ -175,8 +170,8 @@ namespace NefUtil.Tests
             foreach (string f in vNames.Reverse())
                 File.WriteAllBytes(Path.Combine(d, f), Dng((r, c) => 100 * (f[5] - '0') + (r + c + f[6]) % 5));
             string vOut = Cli.Run(d, "+Cgain", d);
-            Assert.Equal(vNames.Select(f => Path.Combine(d, f)), Lines(vOut, d));
-            string[] vGain = Lines(vOut, "C_GAINSTAT:");         // each pair's least and greatest values
+            Assert.Equal(vNames.Select(f => Path.Combine(d, f)), Cli.Lines(vOut, d));
+            string[] vGain = Cli.Lines(vOut, "C_GAINSTAT:");         // each pair's least and greatest values
             Assert.Equal(5, vGain.Length);
             for (int i = 1; i <= 5; i++)
                 Assert.Contains("\t" + 100 * i + "\t" + 100 * i + "\t" + 100 * i + "\t" + 100 * i + "\t" + (100 * i + 4) + "\t", vGain[i - 1]);

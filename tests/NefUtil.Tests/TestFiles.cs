@@ -77,6 +77,12 @@ namespace NefUtil.Tests
             return d;
         }
 
+        /// <summary>The lines of a run's output that start with the label given.</summary>
+        public static string[] Lines(string vOut, string vLabel)
+        {
+            return vOut.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).Where(l => l.StartsWith(vLabel)).ToArray();
+        }
+
         /// <summary>Runs NefUtil.exe with the arguments in the folder given; returns what it printed to stdout.</summary>
         public static string Run(string vFolder, params string[] vArguments)
         {
