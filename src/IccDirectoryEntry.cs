@@ -78,7 +78,10 @@ namespace ValteTra
                         rTiffStream.Position = savePos;
                     rTiffStream.Position = savePos;
                     //
-                    if ((LastError = _Value.LastError) != null)
+                    // A tag whose type header could not be read has no value.
+                    if (_Value == null)
+                        LastError = new FileError("IccDirectoryEntry: tag value not read");
+                    else if ((LastError = _Value.LastError) != null)
                         ;
                     else
                         Parent = rParent;

@@ -32,7 +32,7 @@ namespace ValteTra
                     for (; i < this._N; i++)
                     {
                         ComponentDCAC rComponentDCAC = new ComponentDCAC(ref rTiffStream);
-                        if (rComponentDCAC.LastError != null)
+                        if ((LastError = rComponentDCAC.LastError) != null)
                             break;
                         this._ComponentDCAC[i] = rComponentDCAC;
                     }

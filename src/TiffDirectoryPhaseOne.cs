@@ -35,13 +35,12 @@ namespace ValteTra
                 ushort readUShort = 0;
                 if ((LastError = rTiffStream.Read(ref readUShort)) != null)
                     ;
+                else if (readUShort > 255)
+                {
+                    LastError = new FileError("Error: invalid TIFF directory.");
+                }
                 else
                 {
-                    if (readUShort > 255)
-                    {
-                        System.Console.WriteLine("Error: invalid TIFF directory.");
-                        readUShort = 0;
-                    }
                     this.Entries = readUShort;
                     this._TiffDirectoryEntry = new TiffDirectoryEntry[this.Entries];
                     byte[] bytes = new byte[6];

@@ -337,12 +337,14 @@ namespace ValteTra
                             if (x3fDirectoryEntryCMb2 != null)
                             {
                                 ushort[] linCurves = x3fDirectoryEntryCMb2.MatrixData as ushort[];
-                                // First entry of each color's curve.
+                                // Greatest entry of each color's curve of 0x1000 entries.
                                 if ((linCurves != null) && (linCurves.Length > 0x2000))
                                 {
-                                    this.WhiteLevel[0] = linCurves[0];
-                                    this.WhiteLevel[1] = linCurves[0x1000];
-                                    this.WhiteLevel[2] = linCurves[0x2000];
+                                    for (int i = 0; i < linCurves.Length && i < 0x3000; i++)
+                                    {
+                                        if (this.WhiteLevel[i / 0x1000] < linCurves[i])
+                                            this.WhiteLevel[i / 0x1000] = linCurves[i];
+                                    }
                                 }
                             }
                             //

@@ -314,10 +314,10 @@ namespace ValteTra.IO
             BitmapFrame bf = null;
             bf = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             bf.Freeze();
-            // Bgr32 is converted to Bgra32 so each pixel is one UInt32 in the
-            // layout B, G, R, A from the low byte up. The stride below assumes 4
-            // bytes per pixel.
-            if (bf.Format == PixelFormats.Bgr32)
+            // Any other format (Bgr32, Bgr24, Gray8, ...) is converted to Bgra32 so each
+            // pixel is one UInt32 in the layout B, G, R, A from the low byte up. The stride
+            // below assumes 4 bytes per pixel.
+            if (bf.Format != PixelFormats.Bgra32)
             {
                 FormatConvertedBitmap oTemp = new FormatConvertedBitmap(bf, System.Windows.Media.PixelFormats.Bgra32, null, 0.0);
                 oTemp.Freeze();

@@ -30,7 +30,7 @@ namespace ValteTra.IO
             _Length = vBits;
             
             _Position = 0;
-            _BytesLeft = (Length-1) / 8 + 1;
+            _BytesLeft = (Length + 7) / 8;
             
             _BitBufferPointer    = 0; // buffer's current position
             _BitBufferOffset     = 0; // lets us step over already-decoded bits in BitStream buffer
@@ -75,14 +75,16 @@ namespace ValteTra.IO
 
             if (vBits > 0)
             {
-                Ensure(32);
+                Ensure(40);
                 
-                vReturnValue =    ((((( (UInt32)(_BitBuffer[BitBufferPointer]) << 8)
-                +     (UInt32)(_BitBuffer[BitBufferPointer+1])) << 8)
-                +     (UInt32)(_BitBuffer[BitBufferPointer+2])) << 8)
-                +     (UInt32)(_BitBuffer[BitBufferPointer+3]) ;
+                // Five bytes, so that 32 bits past a nonzero bit offset are all loaded.
+                UInt64 vWide = 0;
+                for (UInt32 i = 0; i < 5; i++)
+                {
+                    vWide = (vWide << 8) + _BitBuffer[BitBufferPointer + i];
+                }
 
-                vReturnValue <<=      BitBufferOffset;
+                vReturnValue = (UInt32)((vWide << BitBufferOffset) >> 8);
                 vReturnValue >>= (32 - vBits);
             }
             
@@ -91,6 +93,7 @@ namespace ValteTra.IO
         
         public Boolean SkipBits(Byte vBits)
         {
+            Ensure(vBits);
             bool vDataAvailable = vBits > (BitBufferBitsLeft);
 
             if (vBits > 0)
@@ -99,10 +102,10 @@ namespace ValteTra.IO
 
                 Position          += vByteNum;
                 BitBufferBitsLeft -= vByteNum;
-                BitBufferOffset   += vByteNum;
+                UInt32 vOffset     = (UInt32)BitBufferOffset + vByteNum;
 
-                BitBufferPointer  += (UInt32)(BitBufferOffset >> 3);  // Right shift by 3 is same as divide by 8
-                BitBufferOffset   &= 0x07;
+                BitBufferPointer  += (vOffset >> 3);  // Right shift by 3 is same as divide by 8
+                BitBufferOffset    = (Byte)(vOffset & 0x07);
             }
 
             return vDataAvailable;      // if you read too far, you're done

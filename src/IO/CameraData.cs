@@ -744,13 +744,12 @@ namespace ValteTra.IO {
 			protected e3_5Enum e3_5 { get { return (e3_5Enum)(_E032F>>4 & 15); } }
 			private Byte _E0330;
 			/// <summary>
-			/// All four properties read bits 2..3 of the same byte, so they decode the same 2-bit
-			/// code through four different enums.
+			/// Two bits each, as in the "0207" layout: Channel, Group B, Group A, then Built-in.
 			/// </summary>
-			protected e3_9Enum e3_9 { get { return (e3_9Enum)(_E0330>>2 & 3); } }
+			protected e3_9Enum e3_9 { get { return (e3_9Enum)(_E0330>>0 & 3); } }
 			protected e3_8Enum e3_8 { get { return (e3_8Enum)(_E0330>>2 & 3); } }
-			protected e3_7Enum e3_7 { get { return (e3_7Enum)(_E0330>>2 & 3); } }
-			protected e3_6Enum e3_6 { get { return (e3_6Enum)(_E0330>>2 & 3); } }
+			protected e3_7Enum e3_7 { get { return (e3_7Enum)(_E0330>>4 & 3); } }
+			protected e3_6Enum e3_6 { get { return (e3_6Enum)(_E0330>>6 & 3); } }
 			private Byte _E0331;
 			/// <summary>
 			/// Same 5/3 bit split as in the "0207" layout: low 5 bits for TTL compensation, top 3
@@ -1045,12 +1044,12 @@ namespace ValteTra.IO {
 			protected e3_5Enum e3_5 { get { return (e3_5Enum)(_E033B>>4 & 15); } }
 			private Byte _E033C;
 			/// <summary>
-			/// All four properties read bits 2..3 of the same byte, as in the v103 layout.
+			/// Two bits each, as in the "0207" layout: Channel, Group B, Group A, then Built-in.
 			/// </summary>
-			protected e3_9Enum e3_9 { get { return (e3_9Enum)(_E033C>>2 & 3); } }
+			protected e3_9Enum e3_9 { get { return (e3_9Enum)(_E033C>>0 & 3); } }
 			protected e3_8Enum e3_8 { get { return (e3_8Enum)(_E033C>>2 & 3); } }
-			protected e3_7Enum e3_7 { get { return (e3_7Enum)(_E033C>>2 & 3); } }
-			protected e3_6Enum e3_6 { get { return (e3_6Enum)(_E033C>>2 & 3); } }
+			protected e3_7Enum e3_7 { get { return (e3_7Enum)(_E033C>>4 & 3); } }
+			protected e3_6Enum e3_6 { get { return (e3_6Enum)(_E033C>>6 & 3); } }
 			private Byte _E033D;
 			protected int e3_11 { get { return _E033D & 31; } }
 			protected int e3_10 { get { return (_E033D>>5 & 7); } }

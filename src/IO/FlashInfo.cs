@@ -526,6 +526,11 @@ namespace ValteTra.IO
                     // print as "8 x 10 Hz".
                     rString += "\r\n " + rFlashInfoStruct.RepeatingFlashCount + " x " + rFlashInfoStruct.RepeatingFlashRate + " Hz";
                 }
+                // A block whose length or read failed shows its error after what was read.
+                if (rFlashInfoStruct.LastError != null)
+                {
+                    rString += "\r\n " + rFlashInfoStruct.LastError.Error;
+                }
             }
             else
             {

@@ -163,7 +163,7 @@ namespace ValteTra.IO
             {
                 // Try assuming uncompressed even if MetaData lie.
                 bitsPerSample = 16;
-                if (tde.Scalar_UInt32 != ((Width * Height * samplesPerPixel * bitsPerSample) / 8))
+                if ((tde.Scalar_UInt32 * stripByteCountsCnt) != ((Width * Height * samplesPerPixel * bitsPerSample) / 8))
                 {
                     return;
                 }
@@ -602,7 +602,10 @@ namespace ValteTra.IO
 
                         for (int row = 0; row < Height; row++)
                         {
-                            ImageData[row][4391] = (Int16)((ImageData[row][4389] + ImageData[row][4393]) / 2);
+                            if (Width > 4393)
+                            {
+                                ImageData[row][4391] = (Int16)((ImageData[row][4389] + ImageData[row][4393]) / 2);
+                            }
                             for (int col = 0; col < Width; col++)
                             {
                                 UInt16 sample = (UInt16)ImageData[row][col];
@@ -615,7 +618,15 @@ namespace ValteTra.IO
                         }
                     }
                 }
+            }
+            catch (Exception e)
+            {
+                // A failed copy is reported, and the statistics below still run.
+                buffer += e.Message + "\r\n";
+            }
 
+            try
+            {
                 Compute();
 
                 buffer += "\r\n" + base.ToDump();

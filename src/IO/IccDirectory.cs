@@ -16,6 +16,11 @@ namespace ValteTra.IO {
             if ((LastError = rTiffStream.Read(ref _Entries)) != null) {
                 return;
             }
+            // Each entry takes 12 bytes, so a count the stream cannot hold is refused before it is allocated.
+            if ((long)_Entries * 12 > rTiffStream.Length - rTiffStream.Position) {
+                LastError = new FileError("IccDirectory: entry count invalid");
+                return;
+            }
             _Entry = new IccDirectoryEntry [_Entries];
             FileElement rThis = this;
             for (int Index = 0; Index < _Entries; Index++) {

@@ -21,6 +21,7 @@ namespace ValteTra.IO
             {
                 X = oIccHeader;                                                 // Read ICC header
                 _oIccDirectory = new IccDirectory(ref X, ref _TiffStream, oIccHeader.HeaderOffset, (uint)(_TiffStream.Position));
+                LastError = _oIccDirectory.LastError;
             } // Read ICC directories
 
             return LastError;

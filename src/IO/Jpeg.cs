@@ -89,7 +89,7 @@ namespace ValteTra.IO
 			}
 		}
 
-		QuantizationTable[] _QuantizationTable;
+		QuantizationTable[] _QuantizationTable = new QuantizationTable[0];
 
 		public JpegDirectoryEntry_DQT(ref TiffStream rTiffStream)
 		{
@@ -98,10 +98,11 @@ namespace ValteTra.IO
 				return;
 			}
 			// Each table is taken as 65 bytes (1 header + 64 values) after the 2-byte length; for
-			// example a length of 132 gives two tables. Any other length leaves the table array
-			// null.
+			// example a length of 132 gives two tables. Any other length, such as a 16-bit table's,
+			// is skipped and leaves the table array empty.
 			if (((_Length - 2) % 65) != 0)
 			{
+				rTiffStream.Position += _Length - 2;
 				return;
 			}
 			int l = (_Length - 2) / 65;
@@ -109,6 +110,10 @@ namespace ValteTra.IO
 			for (int i = 0; i < l; i++)
 			{
 				_QuantizationTable[i] = new QuantizationTable(ref rTiffStream);
+				if ((LastError = _QuantizationTable[i].LastError) != null)
+				{
+					return;
+				}
 			}
 		}
 		public string ToDump()
@@ -312,6 +317,10 @@ namespace ValteTra.IO
 			for (int i = 0; i < _Component.Length; i++)
 			{
 				_Component[i] = new Component(ref rTiffStream);
+				if ((LastError = _Component[i].LastError) != null)
+				{
+					return;
+				}
 			}
 		}
 		public string ToDump()

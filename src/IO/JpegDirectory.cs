@@ -47,7 +47,7 @@ namespace ValteTra.IO
 				{
 					break;
 				}
-				if (e.LastError != null)
+				if ((LastError = e.LastError) != null)
 				{
 					return;
 				}

@@ -79,20 +79,21 @@ namespace ValteTra.IO
 		}
 		public static JpegDirectoryEntry JpegDirectoryEntry_APPn(ref TiffStream rTiffStream, UInt32 vTagOffset)
 		{
-			JpegDirectoryEntry e = null;
+			// A failed read returns this entry with the read's error.
+			JpegDirectoryEntry e = new JpegDirectoryEntry();
 			UInt16 l = 0;
-			if (rTiffStream.Read(ref l) != null)
+			if ((e.LastError = rTiffStream.Read(ref l)) != null)
 			{
-				return null;
+				return e;
 			}
 			string appname = "";
 			long p = rTiffStream.Position;
 			// Peeks up to 32 characters of the identifier, then restores the position so the entry
 			// constructor reads from the start of the payload.
 			char[] a = new char[0x21];
-			if (rTiffStream.Read(ref a) != null)
+			if ((e.LastError = rTiffStream.Read(ref a)) != null)
 			{
-				return null;
+				return e;
 			}
 			rTiffStream.Position = p;
 			// Forces a terminator so IndexOf always finds one, even when the name has no NUL

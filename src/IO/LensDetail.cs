@@ -21,7 +21,7 @@ namespace ValteTra.IO
         public double     FocusM        { get { return LensDetailCommonStruct.DecodeFocusM(_FocusM); } }
 
         public bool HasAFAperture { get { return _AFAperture > 0; } }
-        public bool HasCommon     { get { return _Common.IsValid;} }
+        public bool HasCommon     { get { return _Common != null && _Common.IsValid;} }
         public bool HasDInfo      { get { return _DInfo[0] != 0 || _DInfo[1] != 0 || _DInfo[2] != 0 || _DInfo[3] != 0 || _DInfo[4] != 0; } }
         public bool HasFocalLength{ get { return _FocalLength > 0; } }
 

@@ -317,7 +317,7 @@ namespace ValteTra.IO
 
             new KeyValuePair<string, string>("004037802C3C00", "Tokina 24-200mm f/3.5-5.6 AF"),
             new KeyValuePair<string, string>("004064642C2C00", "Voigtlander APO-Lanthar 90mm f/3.5 SL II Close Focus"),
-            new KeyValuePair<string, string>("00446098343c00", "Tokina 80-400mm f/4.5-5.6 AF D"),
+            new KeyValuePair<string, string>("00446098343C00", "Tokina 80-400mm f/4.5-5.6 AF D"),
             new KeyValuePair<string, string>("00471010242400", "8mm f/2.8 AIS Fisheye Nikkor"),
             new KeyValuePair<string, string>("00472525242400", "Tamron 14mm F/2.8 Asperical IF SP AF"),
 
@@ -455,7 +455,7 @@ namespace ValteTra.IO
             new KeyValuePair<string, string>("173CA0A0303011", "500mm f/4 P ED IF Nikkor AI-S"),
 
             new KeyValuePair<string, string>("184044722C340E", "35-135mm f/3.5-4.5 AF Zoom-Nikkor"),
-            new KeyValuePair<string, string>("1940446a2c3411", "35-105mm f/3.5-4.5 Zoom-Nikkor AI-S"),
+            new KeyValuePair<string, string>("1940446A2C3411", "35-105mm f/3.5-4.5 Zoom-Nikkor AI-S"),
             new KeyValuePair<string, string>("1A544444181811", "35mm f/2 Nikkor AI-S"),
             new KeyValuePair<string, string>("1B445E8E343C10", "75-300mm f/4.5-5.6 AF Zoom-Nikkor"),
             new KeyValuePair<string, string>("1C483030242412", "20mm f/2.8 Nikkor AI-S"),

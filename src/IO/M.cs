@@ -22,7 +22,8 @@ namespace ValteTra.IO {
             if( ote == null)
                 return;
             TiffTagInfo.PhotometricInterpretation vPhotometricInterpretation = (TiffTagInfo.PhotometricInterpretation) ote.Scalar_UInt16;
-            if( vPhotometricInterpretation != TiffTagInfo.PhotometricInterpretation.BlackIsZero)
+            if( (vPhotometricInterpretation != TiffTagInfo.PhotometricInterpretation.BlackIsZero) &&
+                (vPhotometricInterpretation != TiffTagInfo.PhotometricInterpretation.Color_Filter_Array) )
                 return;
 
             ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.SamplesPerPixel);
@@ -41,7 +42,7 @@ namespace ValteTra.IO {
                 (vBitsPerSample != 12) ) {
                 return;
             }
-            _BitsPerSample = 14;
+            _BitsPerSample = vBitsPerSample;
 
             ote = rTiffDirectory.Find(TiffTagInfo.TiffTagEnum.ImageWidth);
             if( ote == null)
@@ -413,6 +414,8 @@ namespace ValteTra.IO {
                                     }
                                     sbDump.AppendLine("D:\t" + vISO + "\t" + ss + vs);
                                 }
+                                // The dump only looks ahead; pixels go on after the bad block.
+                                rTiffStream.Position = vPositionBlock + 0x40;
                             }
                         }
                     }
@@ -645,7 +648,7 @@ namespace ValteTra.IO {
             FileElement vFileElement = this;
 
             vX3fHeader = new X3fHeader(ref vFileElement, ref _TiffStream);
-            if(vX3fHeader.LastError == null) {
+            if((LastError = vX3fHeader.LastError) == null) {
                 X3fDirectory vX3fDirectory = new X3fDirectory(ref vFileElement, ref _TiffStream);
             }
             return LastError;

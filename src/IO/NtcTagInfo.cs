@@ -118,7 +118,11 @@ namespace ValteTra.IO
             {
                 string s = "";
                 s += GetType().Name + " Channels: " + Channels.ToString() + "\r\n";
-                for (int i = 0; i < Channels; ++i) s += _CurveDataChannels[i].ToDump();
+                // Channels that were not read have no slot, or a null one.
+                for (int i = 0; _CurveDataChannels != null && i < Channels; ++i)
+                {
+                    if (_CurveDataChannels[i] != null) s += _CurveDataChannels[i].ToDump();
+                }
                 return s;
             }
 
@@ -173,7 +177,7 @@ namespace ValteTra.IO
                     LastError = rTiffStream.Read(ref _Point[i]);
                     if (LastError != null) break;
                 }
-                LastError = rTiffStream.Read(ref _Unknown);
+                if (LastError == null) LastError = rTiffStream.Read(ref _Unknown);
             }
 
             public string ToDump()
@@ -181,7 +185,8 @@ namespace ValteTra.IO
                 string s = "";
                 s = s + " " + GetType().Name;
                 s = s + " " + String.Format("({0:F},{1:F})-({2:F},{3:F})@{4:F}", _InpLo, _InpHi, _OutLo, _OutHi, _Gamma) + "\r\n";
-                for (int i = 0; i < Points; ++i)
+                // A read that broke off leaves the later points unset.
+                for (int i = 0; i < Points && _Point[i] != null; ++i)
                 {
                     s = s + "  " + String.Format("[{0:D}]:({1:F},{2:F})", i, _Point[i][0], _Point[i][1]) + "\r\n";
                 }

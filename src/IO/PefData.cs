@@ -222,9 +222,9 @@ namespace ValteTra.IO
        
             vTiffStream.Position += 12;
 
-            ushort[] vRaSplitsUInt16 = new ushort[15];
+            ushort[] vRaSplitsUInt16 = new ushort[vFormat];
                 vTiffStream.Read(ref vRaSplitsUInt16);
-            byte[] vRaSegmenteesByte = new byte[15];
+            byte[] vRaSegmenteesByte = new byte[vFormat];
                 vTiffStream.Read(ref vRaSegmenteesByte);
 
             for (int vI = 0; vI < vFormat; vI++)

@@ -10,10 +10,19 @@ namespace ValteTra.IO
         public PgmHeader(ref FileElement rParent, ref System.IO.StreamReader rStreamReader)
         {
             // http://netpbm.sourceforge.net/doc/pgm.html
-            string line = rStreamReader.ReadLine();
-            string [] words = line.Split(' ');
+            // The four fields may be split over lines, by any blanks, with comment lines between.
+            var words = new System.Collections.Generic.List<string>();
+            string line;
+            while (words.Count < 4 && (line = rStreamReader.ReadLine()) != null)
+            {
+                if (!line.StartsWith("#"))
+                {
+                    words.AddRange(line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+                }
+            }
 
-            if (words.Length != 4)
+            int vWidth, vHeight, vMaxValue;
+            if (words.Count != 4 || !Int32.TryParse(words[1], out vWidth) || !Int32.TryParse(words[2], out vHeight) || !Int32.TryParse(words[3], out vMaxValue))
             {
                 LastError = new FileError("PgmHeader error");
                 return;
@@ -21,9 +30,9 @@ namespace ValteTra.IO
 
             Header = new pgmHeader(
                 words[0],
-                Int32.Parse(words[1]),
-                Int32.Parse(words[2]),
-                Int32.Parse(words[3]));
+                vWidth,
+                vHeight,
+                vMaxValue);
 
             Parent = rParent;
         }

@@ -82,9 +82,9 @@ namespace ValteTra.IO
 							}
 							else
 							{
-								// Values must be separated by single tabs or spaces, because an
-								// empty token from doubled separators fails int.Parse.
-								string[] vals = sLine.Split(new char[] { '\t', ' ' });
+								// Values are separated by tabs or spaces; doubled separators give
+								// no empty values.
+								string[] vals = sLine.Split(new char[] { '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 								foreach (string valStr in vals)
 								{
 									// Reading stops at the first value past Height*Width and
@@ -217,8 +217,8 @@ namespace ValteTra.IO
 				Hc.ComputeStatistics();
 			}
 			// The Depth and Source comments are required, because the indexer throws when a key is
-			// absent.
-			if ((dict["Depth"].ToString() == "1") && (dict["Source"].ToString() == "Black"))
+			// absent. Without histograms (neither +S nor +H) there are no means to correct with.
+			if ((H2 == null) || ((dict["Depth"].ToString() == "1") && (dict["Source"].ToString() == "Black")))
 			{
 				// Don't do anything
 			}
@@ -516,6 +516,10 @@ namespace ValteTra.IO
 		public string ToDump()
 		{
 			string sValue = "";
+			if (H2 == null)
+			{
+				return sValue;
+			}
 			sValue += DumpHistogram("H2:", H2);
 			sValue += DumpHistogram("HR:", Hr);
 			sValue += DumpHistogram("HC:", Hc);

@@ -132,11 +132,12 @@ namespace ValteTra.IO
                         break;
                     }
 
-                    if (null != (LastError = tiffStm.Read(ref _PictureControlAdjust)))
+                    if (null != (LastError = tiffStm.Read(ref _U)))
                     {
                         break;
                     }
-                    if (null != (LastError = tiffStm.Read(ref _U)))
+
+                    if (null != (LastError = tiffStm.Read(ref _PictureControlAdjust)))
                     {
                         break;
                     }
@@ -189,7 +190,7 @@ namespace ValteTra.IO
                     _valid = strm.Position == strm.Length;
                 } while (false);
 
-                if (!Valid)
+                if (!Valid && LastError == null)
                 {
                     LastError = new FileError("ERROR: Length mismatch for PictureControlStruct_0100");
                 }
@@ -413,7 +414,7 @@ namespace ValteTra.IO
                     _valid = strm.Position == strm.Length;
                 } while (false);
 
-                if (!Valid)
+                if (!Valid && LastError == null)
                 {
                     LastError = new FileError("ERROR: Length mismatch for PictureControlStruct_0200");
                 }

@@ -255,9 +255,9 @@ namespace ValteTra.IO
                                 _CFAArray[row, col] = CFAColor.Gb;
                             }
                         }
-                        else if (_CFAArray[row_up, col] == CFAColor.B)
+                        else if (_CFAArray[row, (col + 1) % CFACols] == CFAColor.B)
                         {
-                            // Green directly below blue sits on a blue row, so it is the Gb green.
+                            // Green beside blue sits on a blue row, so it is the Gb green.
                             _CFAArray[row, col] = CFAColor.Gb;
                         }
                     }
@@ -970,7 +970,7 @@ namespace ValteTra.IO
                 _H = new uint[_H.Length];
                 _TotalCount = 0;
                 _Min = _Lo;
-                _Max = _Lo + _H.Length / Step;
+                _Max = _Lo + _H.Length * Step;
             }
 
             // These need to be called in sequence
@@ -2157,6 +2157,7 @@ namespace ValteTra.IO
                     o.WriteByte((byte)(DA >> 8));
                 }
             }
+            o.Close();
             #endregion
 
             return (result);
@@ -2337,7 +2338,7 @@ namespace ValteTra.IO
                 {
                     // Column-mean spread relative to pixel spread, scaled by the square root of
                     // the ratio of sample counts; for pure random noise this comes out near 1.
-                    r += "\t" + (hCol[plane].Std / histo[plane].Std * Math.Sqrt(histo[plane].TotalCount / hCol[plane].TotalCount)).ToString("F3");
+                    r += "\t" + (hCol[plane].Std / histo[plane].Std * Math.Sqrt((double)histo[plane].TotalCount / hCol[plane].TotalCount)).ToString("F3");
                     dC0 += hCol[plane].Std * hCol[plane].Std;
                     dC1 += hCol[plane].TotalCount;
 
@@ -2349,7 +2350,7 @@ namespace ValteTra.IO
                 double dR1 = 0;
                 for (int plane = 0; plane < hRow.Length; ++plane)
                 {
-                    r += "\t" + (hRow[plane].Std / histo[plane].Std * Math.Sqrt(histo[plane].TotalCount / hRow[plane].TotalCount)).ToString("F3");
+                    r += "\t" + (hRow[plane].Std / histo[plane].Std * Math.Sqrt((double)histo[plane].TotalCount / hRow[plane].TotalCount)).ToString("F3");
                     dR0 += hRow[plane].Std * hRow[plane].Std;
                     dR1 += hRow[plane].TotalCount;
 

@@ -19,7 +19,7 @@ namespace ValteTra.IO
             FileElement X = this;
             oMakerNoteHeader = new MakerNoteHeader(ref X, ref _TiffStream, 0);
 
-            if (oMakerNoteHeader.LastError == null)
+            if ((LastError = oMakerNoteHeader.LastError) == null)
             {
                 X = oMakerNoteHeader;
                 

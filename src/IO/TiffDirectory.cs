@@ -86,11 +86,14 @@ namespace ValteTra.IO
 
                     if (null != (LastError = _TiffDirectoryEntry[entry].LastError))
                     {
+                        // The entries not read leave no empty slots, and the error is kept.
+                        this.Entries = (ushort)(entry + 1);
+                        System.Array.Resize(ref _TiffDirectoryEntry, this.Entries);
                         break;
                     }
                 }
 
-                if (null == (LastError = rTiffStream.Read(ref _NextIFDOffset)))
+                if (null == LastError && null == (LastError = rTiffStream.Read(ref _NextIFDOffset)))
                 {
                     new TiffDirectoryNextIFD(ref thisTiffDirectory,
                         HeaderOffset,

@@ -225,9 +225,10 @@ namespace ValteTra.IO
                                                 // overwritten if it exists. Both extraction paths
                                                 // write the same name, so a later extraction
                                                 // replaces an earlier one.
-                                                Stream tStream = new FileStream(OutputDirectory + OutputFilename + ".jpg", FileMode.Create, FileAccess.Write);
-                                                tStream.Write(Buffer, 0, Buffer.Length);
-                                                tStream.Close();
+                                                using (Stream tStream = new FileStream(OutputDirectory + OutputFilename + ".jpg", FileMode.Create, FileAccess.Write))
+                                                {
+                                                    tStream.Write(Buffer, 0, Buffer.Length);
+                                                }
                                             }
                                             _TiffStream.Origin = OldOrigin;
                                             _TiffStream.Position = OldPosition;
@@ -556,9 +557,10 @@ namespace ValteTra.IO
                                             Buffer = new Byte[Length];
                                             if ((LastError = _TiffStream.Read(ref Buffer)) == null)
                                             {
-                                                Stream tStream = new FileStream(OutputDirectory + OutputFilename + ".jpg", FileMode.Create, FileAccess.Write);
-                                                tStream.Write(Buffer, 0, Buffer.Length);
-                                                tStream.Close();
+                                                using (Stream tStream = new FileStream(OutputDirectory + OutputFilename + ".jpg", FileMode.Create, FileAccess.Write))
+                                                {
+                                                    tStream.Write(Buffer, 0, Buffer.Length);
+                                                }
                                             }
                                             _TiffStream.Origin = OldOrigin;
                                             _TiffStream.Position = OldPosition;

@@ -506,7 +506,11 @@ namespace ValteTra.IO
 
                 case ValteTra.NEFUtil.OptionList.Option.J:
                     // === -J disabled?
-                    if (vValue == null) ResetFeature(Feature.JpegExtract);
+                    if (vValue == null)
+                    {
+                        ResetFeature(Feature.JpegExtract);
+                        ResetFeature(Feature.JpegExtractThumbnail);
+                    }
                     // === "T" for thumbnail
                     else if (vValue != "")
                     {
@@ -640,13 +644,15 @@ namespace ValteTra.IO
                 case ValteTra.NEFUtil.OptionList.Option.W:
                     // === -W disabled?
                     if (vValue == null)
+                    {
+                        // Only a write that was on gives back its ReadRaw count.
+                        if (HasFeature(Feature.Write)) DecrementFeature(Feature.ReadRaw);
                         ResetFeature(Feature.Write);
+                    }
                     else
                     {
                         // === "string" for output name
                         SetFeature(Feature.Write, vValue);
-                        // This count is not taken back when -W disables writing, so ReadRaw stays
-                        // raised.
                         IncrementFeature(Feature.ReadRaw);
                     }
                     break;

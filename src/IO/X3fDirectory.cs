@@ -53,6 +53,11 @@ namespace ValteTra.IO
             for (i = 0; i < Entries; i++ )
             {
                 X3fDirectoryEntry directoryEntry = X3fDirectoryEntry.NewX3fDirectoryEntry(ref thisX3fDirectory, ref rTiffStream);
+                if (null == directoryEntry)
+                {
+                    LastError = new FileError("X3fDirectoryEntry == null");
+                    break;
+                }
                 directoryEntries.Add(directoryEntry);
                 if (null != (LastError = directoryEntry.LastError))
                 {

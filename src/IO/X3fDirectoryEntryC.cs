@@ -71,8 +71,8 @@ namespace ValteTra.IO {
             public class X3fDirectoryEntryCMbM : X3fDirectoryEntryCMb {
                 uint Type;
                 uint Order;
-                int [] DimensionList;
-                string [] NameList;
+                int [] DimensionList = new int [0];
+                string [] NameList = new string [0];
                 object _MatrixData;
                 public object MatrixData { get { return _MatrixData; } }
                 public X3fDirectoryEntryCMbM (ref FileElement rParent, ref TiffStream oCamfStream, long vEntryOrigin, string vTag, uint vVersion, uint vEntrySize, uint vNameOffset, uint vValueOffset, string vName)
@@ -112,37 +112,37 @@ namespace ValteTra.IO {
                                         case 0:
                                             ushort[] PackedMatrix = new ushort [MatrixSize];
                                             _MatrixData = PackedMatrix;
-                                            if ((oCamfStream.Read(ref PackedMatrix)) == null) {
+                                            if ((LastError = oCamfStream.Read(ref PackedMatrix)) == null) {
                                             }
                                         break;
                                         case 1:
                                             uint [] Uint32Matrix = new uint [MatrixSize];
                                             _MatrixData = Uint32Matrix;
-                                            if ((oCamfStream.Read(ref Uint32Matrix)) == null) {
+                                            if ((LastError = oCamfStream.Read(ref Uint32Matrix)) == null) {
                                             }
                                         break;
                                         case 2:
                                             uint [] Float16Matrix = new uint [MatrixSize];
                                             _MatrixData = Float16Matrix;
-                                            if ((oCamfStream.Read(ref Float16Matrix)) == null) {
+                                            if ((LastError = oCamfStream.Read(ref Float16Matrix)) == null) {
                                             }
                                         break;
                                         case 3:
                                             float [] FloatMatrix = new float [MatrixSize];
                                             _MatrixData = FloatMatrix;
-                                            if ((oCamfStream.Read(ref FloatMatrix)) == null) {
+                                            if ((LastError = oCamfStream.Read(ref FloatMatrix)) == null) {
                                             }
                                         break;
                                         case 5:
                                             byte [] ByteMatrix = new byte [MatrixSize];
                                             _MatrixData = ByteMatrix;
-                                            if ((oCamfStream.Read(ref ByteMatrix)) == null) {
+                                            if ((LastError = oCamfStream.Read(ref ByteMatrix)) == null) {
                                             }
                                         break;
                                         case 6:
                                             short [] Int16Matrix = new short [MatrixSize];
                                             _MatrixData = Int16Matrix;
-                                            oCamfStream.Read(ref Int16Matrix);
+                                            LastError = oCamfStream.Read(ref Int16Matrix);
                                         break;
                                         case 4:
                                         break;
@@ -192,7 +192,8 @@ namespace ValteTra.IO {
                         }
                     } else {
                         string ListContents = "";
-                        for (int Index = 0; Index < vDimensionList [0]; Index++) {
+                        // Order zero holds a single value.
+                        for (int Index = 0; Index < (Dimensions == 0 ? 1 : vDimensionList [0]); Index++) {
                             if (Index > 0) {
                                 ListContents += ", ";
                             }
@@ -206,7 +207,7 @@ namespace ValteTra.IO {
                     string rv = "";
                     if (Utility.FeatureList.HasFeature(Utility.FeatureList.Feature.Metadata)) {
                         rv += string.Format("{1}.{0}[", Tag, _Name);
-                        for (int Index = 0; Index < Order; Index++) {
+                        for (int Index = 0; Index < DimensionList.Length; Index++) {
                             if (Index > 0) {
                                 rv += ", ";
                             }
@@ -217,7 +218,9 @@ namespace ValteTra.IO {
                         for (int Index = 0; Index < DimensionList.Length; Index++) {
                             MatrixSize *= DimensionList [Index];
                         }
-                        if (MatrixSize <= 3060) {
+                        if (MatrixData == null) {
+                            // Type 4, or a read that stopped early, holds no data.
+                        } else if (MatrixSize <= 3060) {
                             string MatrixValue = MatrixFormat(MatrixData, DimensionList);
                             if (MatrixValue != "") {
                                 rv += " = " + MatrixValue;

@@ -46,9 +46,9 @@ namespace ValteTra.IO {
                     long SavePosition = rTiffStream.Position;
                     byte [] ImageData = new byte [DataLength];
                     if ((LastError = rTiffStream.Read(ref ImageData)) == null) {
-                        Stream oJpegStream = new FileStream(OutputDirectory + JpegFileName + ".jpg", FileMode.Create, FileAccess.Write);
-                        oJpegStream.Write(ImageData, 0, ImageData.Length);
-                        oJpegStream.Close();
+                        using (Stream oJpegStream = new FileStream(OutputDirectory + JpegFileName + ".jpg", FileMode.Create, FileAccess.Write)) {
+                            oJpegStream.Write(ImageData, 0, ImageData.Length);
+                        }
                     }
                     rTiffStream.Position = SavePosition;
                 }

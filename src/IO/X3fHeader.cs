@@ -20,7 +20,7 @@ namespace ValteTra.IO
 
         private enum ExtendedDataTypeEnum : byte
         {
-            None = 1, 
+            None = 0, 
             Exposure = 1, 
             Contrast = 2, 
             Shadow = 3, 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Xunit;
 using T = NefUtil.Tests.TiffBuilder;
 
@@ -115,6 +116,103 @@ namespace NefUtil.Tests
             string vOut = Run(Nef(34713, new byte[64], null), "+M", "+S");
             Assert.Contains("NEF data - 64x16@12-bits", vOut);
             Assert.DoesNotContain("Exception", vOut);
+        }
+
+        [Fact]
+        public void PentaxCompressedDecodesThroughItsOwnTable()
+        {
+            // Thirteen categories of difference (0 to 12 bits), each under a 12-bit code 0x0101 * c; the
+            // decode info holds as many splits and lengths as it counts (1 + 12, with 15 the most), then zeros.
+            var oBits = new BitWriter();
+            int[][] vColumn = { new int[2], new int[2] };
+            int[] vRow = new int[2];
+            for (int r = 0; r < H; r++)
+                for (int c = 0; c < W; c++)
+                {
+                    int vPrevious = c < 2 ? vColumn[r & 1][c] : vRow[c & 1];
+                    int vDiff = Pixel(r, c) - vPrevious;
+                    int vBits = vDiff == 0 ? 0 : (int)Math.Floor(Math.Log(Math.Abs(vDiff), 2)) + 1;
+                    oBits.Write((uint)(0x0101 * vBits), 12);
+                    oBits.Write((uint)(vDiff >= 0 ? vDiff : vDiff + (1 << vBits) - 1), vBits);
+                    vRow[c & 1] = Pixel(r, c);
+                    if (c < 2) vColumn[r & 1][c] = Pixel(r, c);
+                }
+            var oInfo = new List<byte> { 1, 1 };
+            oInfo.AddRange(new byte[12]);
+            for (int c = 0; c < 13; c++) oInfo.AddRange(new byte[] { (byte)c, (byte)c });
+            oInfo.AddRange(Enumerable.Repeat((byte)12, 13));
+            oInfo.AddRange(new byte[8]);
+            var t = new T();
+            byte[] vStrip = oBits.ToArray();
+            uint vStripOffset = t.Add(vStrip);
+            uint vInfo = t.Add(oInfo.ToArray());
+            // The maker note "AOC\0" "MM": a big-endian directory of one entry, DecodeInfo, at its file offset.
+            byte[] vNote = Encoding.ASCII.GetBytes("AOC\0MM").Concat(new byte[] { 0, 1, 0x02, 0x20, 0, 7, 0, 0, 0, (byte)oInfo.Count })
+                .Concat(BitConverter.GetBytes(vInfo).Reverse()).Concat(new byte[4]).ToArray();
+            uint vExif = t.Ifd(T.Bytes(37500, 7, vNote));
+            byte[] vPef = t.Finish(t.Ifd(T.Long(256, W), T.Long(257, H), T.Short(258, 12), T.Short(259, 65535), T.Short(262, 32803), T.Ascii(271, "PENTAX"),
+                T.Long(273, vStripOffset), T.Short(277, 1), T.Long(279, (uint)vStrip.Length), T.Short(284, 1), T.Long(34665, vExif)));
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "test.pef"), vPef);
+            string vOut = Cli.Run(d, "+S", Path.Combine(d, "test.pef"));
+            Assert.Equal(Expected((r, c) => Pixel(r, c)).Split('\t').Skip(2), Statistics(vOut).Split('\t').Skip(2));      // all but the model
+        }
+
+        /// <summary>A DC-GH5S RW2 of two rows of 3708 photosites (824 groups of 16 bytes, 9 photosites
+        /// each), with the bad blocks (64 bytes of 0xFF where a group would start at 0xB8 in a 256-byte
+        /// page) given.</summary>
+        static byte[] Rw2(int vBadBlocks)
+        {
+            var t = new T();
+            uint vHere = t.Add(new byte[0]);
+            t.Add(new byte[(16 - vHere % 16) % 16]);
+            byte[] vGroup = Enumerable.Range(0x10, 16).Select(i => (byte)i).ToArray();
+            var oData = new List<byte>(new byte[8]);
+            uint vRaw = t.Add(new byte[0]);
+            for (int vGroups = 0; vGroups < 824; )
+            {
+                if (vBadBlocks > 0 && ((vRaw + oData.Count) & 0xFF) == 0xB8)
+                {
+                    oData.AddRange(Enumerable.Repeat((byte)0xFF, 0x40));
+                    vBadBlocks--;
+                }
+                else
+                {
+                    oData.AddRange(vGroup);
+                    vGroups++;
+                }
+            }
+            t.Add(oData.ToArray());
+            return t.Finish(t.Ifd(T.Short(2, 3708), T.Short(3, 3), T.Ascii(272, "DC-GH5S"), T.Long(0x118, vRaw)));
+        }
+
+        [Fact]
+        public void Rw2BadBlocksAreSkippedWithoutMovingThePhotosites()
+        {
+            // Two bad blocks (one less than the rows) start the look-ahead dump; the photosites read
+            // are those of the same file without them.
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "bad.rw2"), Rw2(2));
+            File.WriteAllBytes(Path.Combine(d, "good.rw2"), Rw2(0));
+            string vBad = Cli.Lines(Cli.Run(d, "+M", Path.Combine(d, "bad.rw2")), "SecretSTATH2:").Single();
+            Assert.Equal(Cli.Lines(Cli.Run(d, "+M", Path.Combine(d, "good.rw2")), "SecretSTATH2:").Single(), vBad);
+        }
+
+        [Fact]
+        public void PackedTifKeepsItsBitDepth()
+        {
+            // A grey TIFF of 12-bit samples, packed.
+            var oBits = new BitWriter();
+            for (int r = 0; r < H; r++)
+                for (int c = 0; c < W; c++)
+                    oBits.Write((uint)Pixel(r, c), 12);
+            var t = new T();
+            uint vStrip = t.Add(oBits.ToArray());
+            byte[] vTif = t.Finish(t.Ifd(T.Long(256, W), T.Long(257, H), T.Short(258, 12), T.Short(259, 1), T.Short(262, 1), T.Long(273, vStrip),
+                T.Short(277, 1), T.Long(278, H), T.Long(279, W * H * 12 / 8), T.Short(284, 1)));
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "grey.tif"), vTif);
+            Assert.Contains("Tif data - 64x16@12-bits", Cli.Run(d, "+M", Path.Combine(d, "grey.tif")));
         }
 
         [Fact]

@@ -48,7 +48,8 @@ namespace NefUtil.Tests
         {
             string vOut = Run("+H", "+S");
             string vH1 = Cli.Lines(vOut, "STATH1:").Single();
-            Assert.EndsWith("\t60\t60\t64\t64\t60\t60\t64\t64\t60.000\t60.000\t64.000\t64.000\t0.000\t0.000\t0.000\t0.000", vH1);
+            // Planes R, Gr, Gb, B: the greens of the red rows sit in the odd columns.
+            Assert.EndsWith("\t60\t64\t60\t64\t60\t64\t60\t64\t60.000\t64.000\t60.000\t64.000\t0.000\t0.000\t0.000\t0.000", vH1);
             string[] vHB = Cli.Lines(vOut, "STATHB:");                  // one line for each CFA row and dark column
             Assert.Equal(2 * (Left + W - Right), vHB.Length);
             Assert.EndsWith("\t0\t0\t60\t60\t60.000\t0.000", vHB[0]);
@@ -66,7 +67,7 @@ namespace NefUtil.Tests
             File.WriteAllBytes(Path.Combine(d, "hot.dng"), Dng((r, c) => r == 401 && c == 400 ? 1400 : 1000 + (r + c) % 3, 822, 814));
             Assert.Contains("No bad photosites", Cli.Run(d, "+B", Path.Combine(d, "clean.dng")));
             string vOut = Cli.Run(d, "+B", Path.Combine(d, "hot.dng"));
-            Assert.Equal("Bad photosite:   1400  400  401  8.9 Gr 1006", Cli.Lines(vOut, "Bad photosite:").Single());
+            Assert.Equal("Bad photosite:   1400  400  401  8.9 Gb 1006", Cli.Lines(vOut, "Bad photosite:").Single());   // a green of a blue row
             Assert.DoesNotContain("No bad photosites", vOut);
         }
 
@@ -127,6 +128,15 @@ namespace NefUtil.Tests
             File.WriteAllBytes(Path.Combine(d, "w.dng"), Dng(f, 4400, 16));
             Cli.Run(d, "+W_copy", "+O" + o, Path.Combine(d, "w.dng"));
             Assert.Equal(Dng((r, c) => c == 4391 ? (f(r, 4389) + f(r, 4393)) / 2 : f(r, c), 4400, 16), File.ReadAllBytes(Path.Combine(o, "w_copy.dng")));
+            // A copy that is there already is reported, and the statistics still follow.
+            string vOut = Cli.Run(d, "+W_copy", "+S", "+O" + o, Path.Combine(d, "w.dng"));
+            Assert.Contains("w_copy.dng", vOut);
+            Assert.Single(Cli.Lines(vOut, "STATH2:"));
+            // A frame narrower than that column is copied as it is.
+            File.WriteAllBytes(Path.Combine(d, "n.dng"), Dng(Frame));
+            vOut = Cli.Run(d, "+W_copy", "+S", "+O" + o, Path.Combine(d, "n.dng"));
+            Assert.Equal(Dng(Frame), File.ReadAllBytes(Path.Combine(o, "n_copy.dng")));
+            Assert.Single(Cli.Lines(vOut, "STATH2:"));
         }
 
         [Fact]

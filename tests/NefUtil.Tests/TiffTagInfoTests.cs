@@ -44,6 +44,30 @@ namespace NefUtil.Tests
         }
 
         [Fact]
+        public void CommanderModeSettingsTakeTwoBitsEach()
+        {
+            // Built-in M, Group A AA, Group B TTL and channel 3 in the commander byte of both "0210" layouts.
+            foreach (int vOffset in new[] { 0x330, 0x33C })
+            {
+                byte[] vBytes = new byte[vOffset == 0x330 ? 5291 : 5303];
+                System.Text.Encoding.ASCII.GetBytes("0210").CopyTo(vBytes, 0);
+                vBytes[vOffset] = (1 << 6) | (1 << 4) | (0 << 2) | 2;
+                Stream oStream = new MemoryStream(vBytes);
+                var s = new TiffStream(ref oStream);
+                var v = TiffDirectoryEntryValue.Create(Type.UNDEFINED, (uint)vBytes.Length);
+                Assert.Null(v.Read(ref s));
+                var oParent = new FileElement();
+                TiffTagInfo oInfo = TiffTagInfo.Lookup(ref TiffTagInfo.Nikon, 0x0091);
+                var e = new TiffDirectoryEntry(ref oParent, ref s, 0x0091, Type.UNDEFINED, (uint)vBytes.Length, 0, v, ref oInfo);
+                string vOut = CameraData.CameraDataProc(ref e, null);
+                Assert.Contains("Commander Mode: Built-in = M 1/1\r\n", vOut);
+                Assert.Contains("Commander Mode: Group A = AA\r\n", vOut);
+                Assert.Contains("Commander Mode: Group B = TTL -3.0\r\n", vOut);
+                Assert.Contains("Commander Mode: Channel = 3\r\n", vOut);
+            }
+        }
+
+        [Fact]
         public void UnreadValueShowsItsOffset()
         {
             var oParent = new FileElement();
