@@ -156,14 +156,14 @@ namespace ValteTra.NEFUtil {
             Option lOption = Option.B;
             try
             {
-                // The call to ResetOption is inside the try, so an exception thrown by a
-                // subscriber's handler is swallowed here along with bad names.
                 lOption = (Option)Enum.Parse(lOption.GetType(), vKey);
                 ResetOption(lOption);
             }
             catch
             {
-                // Ignore exception
+                // As in SetOption(string), a bad name or a subscriber's exception reaches the
+                // caller.
+                throw;
             }
         }
 

@@ -227,9 +227,9 @@ namespace ValteTra.NEFUtil
                 string oEnvironmentVar = Environment.GetEnvironmentVariable("NefUtil");
                 if (oEnvironmentVar != null)                    // Because it will pass on a null string on an environment variable read
                 {
-                    // The environment value is split on single spaces, so a double space yields an
-                    // empty word. oArgally[0] then throws on it.
-                    string[] oEnvironmentArgs = oEnvironmentVar.Split(' ');
+                    // The environment value is split on spaces; doubled or trailing spaces give no
+                    // empty words.
+                    string[] oEnvironmentArgs = oEnvironmentVar.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     oFileError = ArgumentHelper(oEnvironmentArgs, null);
                     if (oFileError != null)
                     {
@@ -632,7 +632,7 @@ namespace ValteTra.NEFUtil
                     }
                 default:
                     {
-                        System.Console.WriteLine("Unsupported extension (" + Path.GetExtension(vFilename) + ")");
+                        oFileError = new FileError("Unsupported extension (" + Path.GetExtension(vFilename) + ")");
                         break;
                     }
             }
@@ -869,7 +869,7 @@ namespace ValteTra.NEFUtil
                                 }
                             }
                             oFile2.Close();
-                            return (null);
+                            goto Finish;
                         }
 
                         // oRawData[0] is changed in place. After Add it holds the sum, and Sub2
@@ -1236,10 +1236,12 @@ namespace ValteTra.NEFUtil
                         {
                             System.Console.WriteLine(oError.Error);
                         }
-
-                        // count rises even when ProcessFile returns an error, so a failed file
-                        // still counts toward the averages and the limit.
-                        count++;
+                        else
+                        {
+                            // Only a file read without error counts toward the averages and the
+                            // limit.
+                            count++;
+                        }
 
                         if (FeatureList.HasFeature(FeatureList.Feature.C_FPN) && count > 0)
                         {
@@ -1286,7 +1288,7 @@ namespace ValteTra.NEFUtil
                         {
                             for (int c = 0; c < accImageData[r].Length; c++)
                             {
-                                accImageData[r][c] = ((float)((accImageData[r][c] + oDelta) / count));
+                                accImageData[r][c] = ((float)(accImageData[r][c] / count + oDelta));
                             }
                         }
 

@@ -216,6 +216,19 @@ namespace NefUtil.Tests
         }
 
         [Fact]
+        public void FpnOverAFolderLeavesOutAFileThatFailsToRead()
+        {
+            // Two 512x512 frames and a file cut after its header.
+            var oStrip = Enumerable.Range(0, 512 * 512).SelectMany(i => BitConverter.GetBytes(Pixel(i / 512, i % 512))).ToArray();
+            string d = Cli.NewFolder();
+            File.WriteAllBytes(Path.Combine(d, "a.nef"), Nef(1, oStrip, null, 512, 512));
+            File.WriteAllBytes(Path.Combine(d, "b.nef"), Nef(1, oStrip, null, 512, 512));
+            File.WriteAllBytes(Path.Combine(d, "c.nef"), new byte[] { (byte)'I', (byte)'I', 42, 0, 8, 0, 0, 0 });
+            Assert.Contains("TiffStream: end of stream", Cli.Run(d, "+Cfpn", d));
+            Assert.True(File.Exists(Path.Combine(d, "FPN_4.pgm")));         // written before the palette PNG, which needs WPF
+        }
+
+        [Fact]
         public void PgmWritesThePlaneFiles()
         {
             // The planes are cut 256 wide from the centre: the image must hold them.
