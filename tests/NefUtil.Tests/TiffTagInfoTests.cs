@@ -7,8 +7,9 @@ namespace NefUtil.Tests
 {
     public class TiffTagInfoTests
     {
-        /// <summary>An entry whose value is read from the bytes given, as TiffDirectoryEntry.Create reads it.</summary>
-        static string Format(Type vType, uint vCount, byte[] vBytes, object vOption = null)
+        /// <summary>An entry whose value is read from the bytes given, as TiffDirectoryEntry.Create reads it,
+        /// formatted by DefaultProc or by the decoder given.</summary>
+        static string Format(Type vType, uint vCount, byte[] vBytes, object vOption = null, TiffTagInfo.DecodeProcDelegate vProc = null)
         {
             Stream oStream = new MemoryStream(vBytes);
             var s = new TiffStream(ref oStream);
@@ -17,7 +18,7 @@ namespace NefUtil.Tests
             var oParent = new FileElement();
             TiffTagInfo oInfo = null;
             var e = new TiffDirectoryEntry(ref oParent, ref s, 1, vType, vCount, 0, v, ref oInfo);
-            return TiffTagInfo.DefaultProc(ref e, vOption);
+            return (vProc ?? TiffTagInfo.DefaultProc)(ref e, vOption);
         }
 
         [Fact]
@@ -52,14 +53,7 @@ namespace NefUtil.Tests
                 byte[] vBytes = new byte[vOffset == 0x330 ? 5291 : 5303];
                 System.Text.Encoding.ASCII.GetBytes("0210").CopyTo(vBytes, 0);
                 vBytes[vOffset] = (1 << 6) | (1 << 4) | (0 << 2) | 2;
-                Stream oStream = new MemoryStream(vBytes);
-                var s = new TiffStream(ref oStream);
-                var v = TiffDirectoryEntryValue.Create(Type.UNDEFINED, (uint)vBytes.Length);
-                Assert.Null(v.Read(ref s));
-                var oParent = new FileElement();
-                TiffTagInfo oInfo = TiffTagInfo.Lookup(ref TiffTagInfo.Nikon, 0x0091);
-                var e = new TiffDirectoryEntry(ref oParent, ref s, 0x0091, Type.UNDEFINED, (uint)vBytes.Length, 0, v, ref oInfo);
-                string vOut = CameraData.CameraDataProc(ref e, null);
+                string vOut = Format(Type.UNDEFINED, (uint)vBytes.Length, vBytes, null, CameraData.CameraDataProc);
                 Assert.Contains("Commander Mode: Built-in = M 1/1\r\n", vOut);
                 Assert.Contains("Commander Mode: Group A = AA\r\n", vOut);
                 Assert.Contains("Commander Mode: Group B = TTL -3.0\r\n", vOut);
