@@ -41,11 +41,11 @@ namespace ValteTra.IO
         {
             if (BitBufferBitsLeft < vBits)
             {
-                UInt32 xy = (BitBufferBitsLeft + 7) / 8;
+                UInt32 vBytesKept = (BitBufferBitsLeft + 7) / 8;
 
                 if (BitBufferPointer != 0)
                 {
-                    for (Int32 i = 0; i < xy; i++)
+                    for (Int32 i = 0; i < vBytesKept; i++)
                     {
                         _BitBuffer[i] = _BitBuffer[BitBufferPointer + i];
                     }
@@ -53,18 +53,18 @@ namespace ValteTra.IO
                     BitBufferPointer = 0;
                 }
                 
-                var xx = (UInt32)(_Stream.Position);
-                var yy = ((Int64)(_BitBuffer.Length)) - xy;
-                if (yy > BytesLeft) { yy = BytesLeft; }
+                var vBytesRead = (UInt32)(_Stream.Position);
+                var vBytesToRead = ((Int64)(_BitBuffer.Length)) - vBytesKept;
+                if (vBytesToRead > BytesLeft) { vBytesToRead = BytesLeft; }
                 
-                _Stream.Read(_BitBuffer, (Int32)(xy), (Int32)(yy));
+                _Stream.Read(_BitBuffer, (Int32)(vBytesKept), (Int32)(vBytesToRead));
 
-                xx = ((UInt32)(_Stream.Position)) - xx;
+                vBytesRead = ((UInt32)(_Stream.Position)) - vBytesRead;
                 
-                BytesLeft -= xx;
-                BitBufferBitsLeft += xx * 8;
+                BytesLeft -= vBytesRead;
+                BitBufferBitsLeft += vBytesRead * 8;
                 
-                xy += xx;
+                vBytesKept += vBytesRead;
             }
             return 0;
         }
@@ -94,21 +94,21 @@ namespace ValteTra.IO
         public Boolean SkipBits(Byte vBits)
         {
             Ensure(vBits);
-            bool vDataAvailable = vBits > (BitBufferBitsLeft);
+            bool vPastEnd = vBits > (BitBufferBitsLeft);
 
             if (vBits > 0)
             {
-                Byte vByteNum       = (vDataAvailable == false) ? vBits : ((Byte)(BitBufferBitsLeft));
+                Byte vBitCount       = (vPastEnd == false) ? vBits : ((Byte)(BitBufferBitsLeft));
 
-                Position          += vByteNum;
-                BitBufferBitsLeft -= vByteNum;
-                UInt32 vOffset     = (UInt32)BitBufferOffset + vByteNum;
+                Position          += vBitCount;
+                BitBufferBitsLeft -= vBitCount;
+                UInt32 vOffset     = (UInt32)BitBufferOffset + vBitCount;
 
                 BitBufferPointer  += (vOffset >> 3);  // Right shift by 3 is same as divide by 8
                 BitBufferOffset    = (Byte)(vOffset & 0x07);
             }
 
-            return vDataAvailable;      // if you read too far, you're done
+            return vPastEnd;      // if you read too far, you're done
         }
     }
 }

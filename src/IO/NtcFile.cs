@@ -19,9 +19,9 @@ namespace ValteTra.IO
             _TiffStream.ByteOrder = TiffStream.EnumByteOrder.IBM;
 
             FileElement oCaller = this;
-            NtcDirectory oMainDirector = new NtcDirectory(ref oCaller, ref _TiffStream);
+            NtcDirectory oMainDirectory = new NtcDirectory(ref oCaller, ref _TiffStream);
             // An error from the main directory ends the read.
-            if (oMainDirector.LastError != null)
+            if (oMainDirectory.LastError != null)
                 return;
         }
 

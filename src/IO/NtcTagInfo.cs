@@ -66,7 +66,7 @@ namespace ValteTra.IO
             CropDataInternal = 0xf4642a89, //CropDataInternal
         }
 
-        public delegate NtcDirectoryEntry ProcDelegate(ref TiffStream rTiffSteam, NtcTag vTag, uint vLength)
+        public delegate NtcDirectoryEntry ProcDelegate(ref TiffStream rTiffStream, NtcTag vTag, uint vLength)
 		;
 
         public readonly NtcTag Tag;
@@ -80,13 +80,13 @@ namespace ValteTra.IO
             Proc = vProc;
         }
 
-        public static NtcDirectoryEntry BrightnessDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry BrightnessDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry ColorBoostDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry ColorBoostDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
         public class CurveData : NtcDirectoryEntry
         {
@@ -98,7 +98,7 @@ namespace ValteTra.IO
 
             public CurveData(ref TiffStream rTiffStream)
             {
-                FileElement dummy1 = this;
+                FileElement thisFileElement = this;
 
                 LastError = rTiffStream.Read(ref _Unknown_00);
                 if (LastError != null) return;
@@ -110,7 +110,7 @@ namespace ValteTra.IO
                 _CurveDataChannels = new CurveDataChannel[Channels];
                 for (int i = 0; i < Channels; ++i)
                 {
-                    _CurveDataChannels[i] = (CurveDataChannel)NtcDirectoryEntry.Create(ref dummy1, ref rTiffStream);
+                    _CurveDataChannels[i] = (CurveDataChannel)NtcDirectoryEntry.Create(ref thisFileElement, ref rTiffStream);
                 }
             }
 
@@ -126,9 +126,9 @@ namespace ValteTra.IO
                 return s;
             }
 
-            public static NtcDirectoryEntry Create(ref TiffStream rTiffSteam, NtcTag vTag, uint vLength)
+            public static NtcDirectoryEntry Create(ref TiffStream rTiffStream, NtcTag vTag, uint vLength)
             {
-                return new CurveData(ref rTiffSteam);
+                return new CurveData(ref rTiffStream);
             }
         }
         public class CurveDataChannel : NtcDirectoryEntry
@@ -193,75 +193,75 @@ namespace ValteTra.IO
                 return s;
             }
 
-            public static NtcDirectoryEntry Create(ref TiffStream rTiffSteam, NtcTag vTag, uint vLength)
+            public static NtcDirectoryEntry Create(ref TiffStream rTiffStream, NtcTag vTag, uint vLength)
             {
-                return new CurveDataChannel(ref rTiffSteam);
+                return new CurveDataChannel(ref rTiffStream);
             }
         }
-        public static NtcDirectoryEntry CropDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry CropDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry CurveData02Proc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry CurveData02Proc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry CurveData04Proc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry CurveData04Proc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry CurveData05Proc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry CurveData05Proc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry DLightingHQDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry DLightingHQDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry DLightingHSDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry DLightingHSDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry NoiseReductionDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry NoiseReductionDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry OnOffProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry OnOffProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry PhotoEffectsDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry PhotoEffectsDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry RedEyeDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry RedEyeDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry SignatureProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry SignatureProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry UnimplementedProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry UnimplementedProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
             Console.WriteLine("Unimplemented: " + vTag);
             return null;
         }
-        public static NtcDirectoryEntry UnknownProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry UnknownProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
             return null;
         }
-        public static NtcDirectoryEntry UnsharpDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry UnsharpDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry WBAdjDataProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry WBAdjDataProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
-        public static NtcDirectoryEntry YesNoProc(ref TiffStream rTiffSteam, NtcTagInfo.NtcTag vTag, uint vLength)
+        public static NtcDirectoryEntry YesNoProc(ref TiffStream rTiffStream, NtcTagInfo.NtcTag vTag, uint vLength)
         {
-            return UnimplementedProc(ref rTiffSteam, vTag, vLength);
+            return UnimplementedProc(ref rTiffStream, vTag, vLength);
         }
 
         public static NtcTagInfo[] Ntc =  new NtcTagInfo[] {

@@ -218,7 +218,7 @@ namespace ValteTra.IO
             if (null != tmpTiffDirectoryEntry)
             {
                 var Compression = (TiffTagInfo.Compression)tmpTiffDirectoryEntry.Scalar_UInt16;
-                TiffDirectory thisTiffHeoader = this;
+                TiffDirectory thisTiffDirectory = this;
 
                 switch (Compression)
                 {
@@ -231,7 +231,7 @@ namespace ValteTra.IO
                         var PhotometricInterpretation = (TiffTagInfo.PhotometricInterpretation)tmpTiffDirectoryEntry.Scalar_UInt16;
                         if (PhotometricInterpretation == TiffTagInfo.PhotometricInterpretation.RGB)
                         {
-                            rTiffData = new TiffData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader);
+                            rTiffData = new TiffData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory);
                         }
                         else if (PhotometricInterpretation == TiffTagInfo.PhotometricInterpretation.Color_Filter_Array)
                         {
@@ -248,7 +248,7 @@ namespace ValteTra.IO
                             if ((BitsPerSample != 16) && (BitsPerSample != 12) &&
                                 (ImageProperties.Get(ImageProperties.Property.Make) != "SONY"))
                             {
-                                rTiffData = new NefData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader, ref rTiffDirectoryMakerNote);
+                                rTiffData = new NefData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory, ref rTiffDirectoryMakerNote);
                             }
                             else
                             {
@@ -260,31 +260,31 @@ namespace ValteTra.IO
                                         BitsPerSample = 14;
                                     }
                                 }
-                                rTiffData = new DngData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader);
+                                rTiffData = new DngData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory);
                             }
                         }
                         else if (PhotometricInterpretation == TiffTagInfo.PhotometricInterpretation.Linear_Raw)
                         {
-                            rTiffData = new DngData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader);
+                            rTiffData = new DngData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory);
                         }
                         else if (PhotometricInterpretation == TiffTagInfo.PhotometricInterpretation.Linear_Raw2)
                         {
-                            rTiffData = new DngData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader);
+                            rTiffData = new DngData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory);
                         }
                         else if (PhotometricInterpretation == TiffTagInfo.PhotometricInterpretation.BlackIsZero)
                         {
-                            rTiffData = new TifData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader);
+                            rTiffData = new TifData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory);
                         }
                         break;
                     case TiffTagInfo.Compression.JPEG:
                     case TiffTagInfo.Compression.JPEG_Compressed:
-                        rTiffData = new JpegFile(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader);
+                        rTiffData = new JpegFile(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory);
                         break;
                     case TiffTagInfo.Compression.Nikon_NEF_Compressed:
-                        rTiffData = new NefData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader, ref rTiffDirectoryMakerNote);
+                        rTiffData = new NefData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory, ref rTiffDirectoryMakerNote);
                         break;
                     case TiffTagInfo.Compression.Pentax_PEF_Compressed:
-                        rTiffData = new PefData(ref rTiffStream, vHeaderOffset, ref thisTiffHeoader, ref rTiffDirectoryMakerNote);
+                        rTiffData = new PefData(ref rTiffStream, vHeaderOffset, ref thisTiffDirectory, ref rTiffDirectoryMakerNote);
                         break;
                     default:
                         break;

@@ -283,8 +283,8 @@ namespace ValteTra
                         // Depending on camera type, the (say) red lowest value will be
                         // some offset over zero, other cameras it may be substantilly negative.
                         //
-                        short[] minium = new short[] { (short)0x7fff, (short)0x7fff, (short)0x7fff };
-                        short[] maxium = new short[] { -1, -1, -1 };
+                        short[] minimum = new short[] { (short)0x7fff, (short)0x7fff, (short)0x7fff };
+                        short[] maximum = new short[] { -1, -1, -1 };
                         // camera to XYZ matricies.
                         X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM camToXYZ = rX3fDirectoryEntryC.Find("CamToXYZ_Flash") as X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM;
                         //
@@ -320,23 +320,23 @@ namespace ValteTra
                             //
                             for (int c = 0; c < 3; c++)
                             {
-                                if (minium[c] > huffMin[c])
-                                    minium[c] = huffMin[c];
-                                if (maxium[c] < huffMax[c])
-                                    maxium[c] = huffMax[c];
+                                if (minimum[c] > huffMin[c])
+                                    minimum[c] = huffMin[c];
+                                if (maximum[c] < huffMax[c])
+                                    maximum[c] = huffMax[c];
                             }
                         }
-                        short huffMinMin = minium[0];
-                        if (huffMinMin > minium[1]) huffMinMin = minium[1];
-                        if (huffMinMin > minium[2]) huffMinMin = minium[2];
+                        short huffMinMin = minimum[0];
+                        if (huffMinMin > minimum[1]) huffMinMin = minimum[1];
+                        if (huffMinMin > minimum[2]) huffMinMin = minimum[2];
                         this._Signed = true; // Signed sample data.
                         //
                         {
                             // White level of each color from its linearization curve.
-                            X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM x3fDirectoryEntryCMb2 = rX3fDirectoryEntryC.Find("LinLUTS") as X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM;
-                            if (x3fDirectoryEntryCMb2 != null)
+                            X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM linLUTSEntry = rX3fDirectoryEntryC.Find("LinLUTS") as X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM;
+                            if (linLUTSEntry != null)
                             {
-                                ushort[] linCurves = x3fDirectoryEntryCMb2.MatrixData as ushort[];
+                                ushort[] linCurves = linLUTSEntry.MatrixData as ushort[];
                                 // Greatest entry of each color's curve of 0x1000 entries.
                                 if ((linCurves != null) && (linCurves.Length > 0x2000))
                                 {

@@ -75,16 +75,16 @@ namespace ValteTra.NEFUtil
             var oOptionRedirect = vFileList == null ? null : new Dictionary<char, string>();
             string oCommandArgumentType = vFileList == null ? " in the environment" : "";
 
-            foreach (string oArgally in vArgs)
+            foreach (string oArg in vArgs)
             {
-                switch (oArgally[0])
+                switch (oArg[0])
                 {
                     case '+':           // Set Option Or Parameter
                         {
                             // Only the first character after the sign is the option letter. A bare
                             // "+" or "-" has no character at index 1, so Substring throws here.
-                            string oArgument = oArgally.Substring(1, 1);
-                            string oParameter = oArgally.Substring(2);
+                            string oArgument = oArg.Substring(1, 1);
+                            string oParameter = oArg.Substring(2);
 
                             // Add option to redirected options after check for duplicates
                             if (oOptionRedirect != null)
@@ -94,7 +94,7 @@ namespace ValteTra.NEFUtil
                                 // command line override an environment setting.
                                 if (oOptionRedirect.ContainsKey(oArgument.ToUpper()[0]))
                                 {
-                                    oFileError = new FileError("Duplicate option (" + oArgally + ")");
+                                    oFileError = new FileError("Duplicate option (" + oArg + ")");
                                     break;
                                 }
                                 else
@@ -131,8 +131,8 @@ namespace ValteTra.NEFUtil
                         }
                     case '-':           // Option Reset
                         {
-                            string oArgument = oArgally.Substring(1, 1);
-                            string oParameter = oArgally.Substring(2);
+                            string oArgument = oArg.Substring(1, 1);
+                            string oParameter = oArg.Substring(2);
 
                             // Add option to redirected options after check for issues
                             if (oParameter != "")
@@ -146,7 +146,7 @@ namespace ValteTra.NEFUtil
                                 {
                                     if (oOptionRedirect.ContainsKey(oArgument.ToUpper()[0]))
                                     {
-                                        oFileError = new FileError("Duplicate option (" + oArgally + ")");
+                                        oFileError = new FileError("Duplicate option (" + oArg + ")");
                                         break;
                                     }
                                     else
@@ -173,12 +173,12 @@ namespace ValteTra.NEFUtil
                     default:
                         if (oOptionRedirect == null)
                         {
-                            oFileError = new FileError("Cannot set filenames in the environment variable (" + oArgally + ")");
+                            oFileError = new FileError("Cannot set filenames in the environment variable (" + oArg + ")");
                         }
                         else
                         {
                             // Is a filename
-                            vFileList.Add(oArgally);
+                            vFileList.Add(oArg);
                         }
                         break;
                 }
@@ -282,7 +282,7 @@ namespace ValteTra.NEFUtil
                         // it may be a directory or a single file.
                         if (oFileList.Count == 0)
                         {
-                            oSourcePath = Environment.CurrentDirectory.TrimEnd((char)Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                            oSourcePath = Environment.CurrentDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                         }
                         else if (oFileList.Count == 1)
                         {
@@ -291,7 +291,7 @@ namespace ValteTra.NEFUtil
                             {
                                 if ((File.GetAttributes(oSourcePath) & FileAttributes.Directory) == FileAttributes.Directory)
                                 {
-                                    oSourcePath = oSourcePath.TrimEnd((char)Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                                    oSourcePath = oSourcePath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                                 }
                                 else
                                 {
@@ -383,7 +383,7 @@ namespace ValteTra.NEFUtil
         /// </summary>
         static double ComputeZPixel(float vZScore)
         {
-            double oPixel = (double)(vZScore / ZscoreMax);
+            double oPixel = vZScore / ZscoreMax;
             if (oPixel < -1)
             {
                 oPixel = -1;
@@ -1175,28 +1175,28 @@ namespace ValteTra.NEFUtil
         /// Saves the FPN map as an Indexed8 PNG with the colour map's RRGGBB codes. WPF is named only
         /// here, so ProcessFolder runs where WPF is missing until it reaches this output.
         /// </summary>
-        static void SavePalettePng(string sOutputFilename, IEnumerable<string> vColorCodes, byte[] oBytes1, int vWidth, int vHeight, int oBytesPerPixel1)
+        static void SavePalettePng(string sOutputFilename, IEnumerable<string> vColorCodes, byte[] oIndexBytes, int vWidth, int vHeight, int oBytesPerPixel)
         {
-            List<System.Windows.Media.Color> Scolors = new List<System.Windows.Media.Color>(256);
+            List<System.Windows.Media.Color> oColors = new List<System.Windows.Media.Color>(256);
             foreach (string oColorCode in vColorCodes)
             {
                 byte R = Convert.ToByte(oColorCode.Substring(0, 2), 16);
                 byte G = Convert.ToByte(oColorCode.Substring(2, 2), 16);
                 byte B = Convert.ToByte(oColorCode.Substring(4, 2), 16);
-                Scolors.Add(System.Windows.Media.Color.FromRgb(R, G, B));
+                oColors.Add(System.Windows.Media.Color.FromRgb(R, G, B));
             }
             // The palette is padded to 256 entries so that every byte value
             // written to the Indexed8 buffer has a palette colour.
-            while (Scolors.Count < 256)
+            while (oColors.Count < 256)
             {
-                Scolors.Add(Colors.Black);
+                oColors.Add(Colors.Black);
             }
-            BitmapPalette BitmapPalette = new BitmapPalette(Scolors);
-            BitmapSource SbitmapSource = BitmapSource.Create(vWidth, vHeight, 96, 96, System.Windows.Media.PixelFormats.Indexed8, BitmapPalette, oBytes1, (vWidth * oBytesPerPixel1));
+            BitmapPalette BitmapPalette = new BitmapPalette(oColors);
+            BitmapSource oBitmapSource = BitmapSource.Create(vWidth, vHeight, 96, 96, System.Windows.Media.PixelFormats.Indexed8, BitmapPalette, oIndexBytes, (vWidth * oBytesPerPixel));
             using (FileStream stream = new FileStream(sOutputFilename, FileMode.Create))
             {
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
-                encoder.Frames.Add(BitmapFrame.Create(SbitmapSource));
+                encoder.Frames.Add(BitmapFrame.Create(oBitmapSource));
                 encoder.Save(stream);
             }
         }
@@ -1299,18 +1299,18 @@ namespace ValteTra.NEFUtil
                         // The run counts as illuminated if any colour's mean lies above
                         // 2^(bits-7), which is 1/128 of full scale. For 14-bit data that threshold
                         // is 128. Otherwise the frames are treated as dark.
-                        bool fDSNU = ((ave[0] > Math.Pow(2, accHC[0].Bits - 7)) || (ave[1] > Math.Pow(2, accHC[1].Bits - 7)) || (ave[2] > Math.Pow(2, accHC[2].Bits - 7)) || (ave[3] > Math.Pow(2, accHC[3].Bits - 7)));
+                        bool fIlluminated = ((ave[0] > Math.Pow(2, accHC[0].Bits - 7)) || (ave[1] > Math.Pow(2, accHC[1].Bits - 7)) || (ave[2] > Math.Pow(2, accHC[2].Bits - 7)) || (ave[3] > Math.Pow(2, accHC[3].Bits - 7)));
 
                         string oOutputDirectory = (string)FeatureList.GetValue(FeatureList.Feature.OutputDirectory);
                         // The report name takes "1" when only one frame was accumulated.
-                        Stream oFPN = new FileStream(oOutputDirectory + "C_" + (fDSNU ? "PRNU" : "DSNU") + (count == 1 ? "1" : "") + ".txt", FileMode.Create, FileAccess.Write);
+                        Stream oFPN = new FileStream(oOutputDirectory + "C_" + (fIlluminated ? "PRNU" : "DSNU") + (count == 1 ? "1" : "") + ".txt", FileMode.Create, FileAccess.Write);
                         string oLine;
                         oLine = "";
 
                         oLine += RH.DumpStatistics("STATAT:", new Histogram[][] { sumHC });
                         oLine += RH.DumpStatistics("STATAF:", new HF[][] { accHC });
 
-                        if (fDSNU)
+                        if (fIlluminated)
                         {
                             for (int r = 0; r < accImageData.GetLength(0); r++)
                             {
@@ -1465,7 +1465,7 @@ namespace ValteTra.NEFUtil
                             headers.Add(string.Format("{0}:\t{1}", "Camera", IP.Get(IP.Property.Model)));
                             headers.Add(string.Format("{0}:\t{1}", "BitDepth", sumHC[0].Bits.ToString()));
                             headers.Add(string.Format("{0}:\t{1}", "ISO", IP.Get(IP.Property.ISO)));
-                            headers.Add(string.Format("{0}:\t{1}", "Source", fDSNU ? "Illuminated" : "Black"));
+                            headers.Add(string.Format("{0}:\t{1}", "Source", fIlluminated ? "Illuminated" : "Black"));
                             headers.Add(string.Format("{0}:\t{1}", "Depth", count.ToString()));
                             headers.Add(string.Format("{0}:\t{1}", "BlackLevel", oBlackLevel.ToString("F3")));
                             headers.Add(string.Format("{0}:\t{1}", "Signal", oSignal.ToString("F3")));
@@ -1480,7 +1480,7 @@ namespace ValteTra.NEFUtil
                             oFileName = oFileName + "_" + (color == -1 ? "4" : color.ToString()); 
 
                             Func<float, double> oComputePixelType;
-                            if (fDSNU)
+                            if (fIlluminated)
                             {
                                 oComputePixelType = ComputeZPixel;
                             }
@@ -1566,7 +1566,7 @@ namespace ValteTra.NEFUtil
                             int oChance = 0;
                             // Shading is removed only for multi-frame or illuminated runs. A
                             // single dark frame is left as it is.
-                            bool fRowColMod = count > 1 || fDSNU;
+                            bool fRowColMod = count > 1 || fIlluminated;
                             List<int> oFactors = new List<int>() { 100, 50, 20, 10, 5, 4, 2, 1 };
                             int oFactorPointer = 3;
                             int oFactor = oFactors[oFactorPointer];
@@ -1628,19 +1628,19 @@ namespace ValteTra.NEFUtil
                                 // Math.Round uses banker's rounding on 1.5, giving 2.
                                 foreach (double oKey in oSortedArray)
                                 {
-                                    double oZscore = (double)oKey;
-                                    double ozn = Math.Round(oZscore * oFactor, 0) / oFactor;
-                                    if (ozn != oZscore)
+                                    double oZscore = oKey;
+                                    double oZRounded = Math.Round(oZscore * oFactor, 0) / oFactor;
+                                    if (oZRounded != oZscore)
                                     {
-                                        if (!oHist.ContainsKey(ozn))
+                                        if (!oHist.ContainsKey(oZRounded))
                                         {
-                                            oHist.Add(ozn, 0);
+                                            oHist.Add(oZRounded, 0);
                                         }
                                         // A count that merges into the zero bin is taken back out
                                         // of oLower or oUpper, so those two totals keep counting
                                         // only nonzero bins. The zero bin's count is split between
                                         // them after the loop.
-                                        if (ozn == 0)
+                                        if (oZRounded == 0)
                                         {
                                             if (oZscore < 0)
                                             {
@@ -1651,7 +1651,7 @@ namespace ValteTra.NEFUtil
                                                 oUpper -= oHist[oZscore];
                                             }
                                         }
-                                        oHist[ozn] = oHist[ozn] + oHist[oZscore];
+                                        oHist[oZRounded] = oHist[oZRounded] + oHist[oZscore];
                                         oHist.Remove(oZscore);
                                     }
                                 }
@@ -1830,9 +1830,9 @@ namespace ValteTra.NEFUtil
                                 // This is a plain-text PGM with a maxval of 65535. The header
                                 // lines are written as # comments after the size line.
                                 outputFile.WriteLine("P2 {0} {1} {2}", oPixels.GetUpperBound(1) + 1, oPixels.GetUpperBound(0) + 1, ushort.MaxValue);
-                                foreach (string oLine3 in headers)
+                                foreach (string oHeader in headers)
                                 {
-                                    outputFile.WriteLine("# {0}", oLine3);
+                                    outputFile.WriteLine("# {0}", oHeader);
                                 }
                                 for (int row = 0; row <= oPixels.GetUpperBound(0); row++)
                                 {
@@ -1847,19 +1847,19 @@ namespace ValteTra.NEFUtil
                                 }
                             }
 
-                            const byte oBytesPerPixel1 = 1;
-                            byte[] oBytes1 = new byte[(oPixels.GetUpperBound(1) + 1) * (oPixels.GetUpperBound(0) + 1) * oBytesPerPixel1];
+                            const byte oBytesPerPixel = 1;
+                            byte[] oIndexBytes = new byte[(oPixels.GetUpperBound(1) + 1) * (oPixels.GetUpperBound(0) + 1) * oBytesPerPixel];
 
                             // The map is built from the rounded 16-bit pixels, not from the
                             // floats, so the z-score is re-derived and re-binned with the final
                             // oFactor to line up with the colour-map keys.
-                            int oIndex1 = 0;
+                            int oIndex = 0;
                             for (int row = 0; row <= oPixels.GetUpperBound(0); row++)
                             {
                                 for (int col = 0; col <= oPixels.GetUpperBound(1); col++)
                                 {
                                     int wval = oPixels[row, col];
-                                    double zw = PixelGetZscore((float)wval);
+                                    double zw = PixelGetZscore(wval);
                                     zw = Math.Round(zw * oFactor, 0) / oFactor;
 
                                     // This is the palette index of the first colour-map key that
@@ -1868,13 +1868,13 @@ namespace ValteTra.NEFUtil
                                     // oSortedArray. If no key qualifies, FindIndex returns -1,
                                     // which casts to byte 255 and so lands on a black padding
                                     // entry.
-                                    byte Salpha = (byte)oColorKeys.FindIndex(GE(zw));
-                                    oBytes1[oIndex1++] = Salpha;
+                                    byte oPaletteIndex = (byte)oColorKeys.FindIndex(GE(zw));
+                                    oIndexBytes[oIndex++] = oPaletteIndex;
                                 }
                             }
 
                             string sOutputFilename = oOutputDirectory + oFileName + ".png";
-                            SavePalettePng(sOutputFilename, oColorMap.Values, oBytes1, (oPixels.GetUpperBound(1) + 1), (oPixels.GetUpperBound(0) + 1), oBytesPerPixel1);
+                            SavePalettePng(sOutputFilename, oColorMap.Values, oIndexBytes, (oPixels.GetUpperBound(1) + 1), (oPixels.GetUpperBound(0) + 1), oBytesPerPixel);
                         } // end color loop
 
 
