@@ -65,29 +65,29 @@ namespace ValteTra.IO
 
         }
         // === Ending of StringValue enum extension ===
-        // === Starting of LeastCommonDenominator ===
-        /// <summary>Return least common denominator</summary>
+        // === Starting of GreatestCommonDivisor ===
+        /// <summary>Return greatest common divisor</summary>
         /// <remarks>Created Aug6,12</remarks>
-        /// <param name="Vnum">supplies the numerator</param>
+        /// <param name="vNum">supplies the numerator</param>
         /// <param name="vDen">supplies the denominator</param>
-        /// <returns>the least common denominator</returns>
+        /// <returns>the greatest common divisor</returns>
         /// <remarks>Converted from .NET Framework at RosettaCode.org</remarks>
-        public static uint LeastCommonDenominator(int Vnum, uint vDen)
+        public static uint GreatestCommonDivisor(int vNum, uint vDen)
         {
-            // This is Euclid's greatest common divisor, not a least common denominator; for
-            // example 12 and 18 step 12%18=12, 18%12=6, 12%6=0 and return 6.
-            uint Unum = (uint)(Vnum >= 0 ? (int)Vnum : -(int)Vnum);
+            // Euclid's algorithm; for example 12 and 18 step 12%18=12, 18%12=6, 12%6=0 and
+            // return 6.
+            uint lNum = (uint)(vNum >= 0 ? vNum : -vNum);
             // A zero denominator is taken as 1, so the loop always ends and the result is then 1.
-            uint Uden = (uint)(vDen != 0 ? (int)vDen : 1);
+            uint lDen = (uint)(vDen != 0 ? (int)vDen : 1);
             while (true)
             {
-                uint lc = Unum % Uden;
+                uint lc = lNum % lDen;
                 if (lc == 0) break;
-                Unum = Uden; Uden = lc;
+                lNum = lDen; lDen = lc;
             }
-            return Uden;
+            return lDen;
         }
-        // === Ending of LeastCommonDenominator ===
+        // === Ending of GreatestCommonDivisor ===
         public enum RationalFormatOption { Normal, Fraction, Decimal };
         /// <summary>Format rational</summary>
         /// <param name="vNum">first element of rational</param>
@@ -101,7 +101,7 @@ namespace ValteTra.IO
             {
                 // A zero denominator is read as 1 for the division, but the original vDen is still
                 // printed in the fraction text.
-                uint ldenominator = (uint)(vDen != 0 ? vDen : 1);
+                uint ldenominator = vDen != 0 ? vDen : 1;
                 // The quotient is taken before the sign is removed, so it truncates toward zero
                 // and keeps its sign; for example -7/2 gives quotient -3.
                 int lQuotient = vNum / (int)ldenominator;
@@ -374,10 +374,10 @@ namespace ValteTra.IO
                     else
                     {
                         // === Comma separated list
-                        string[] hasComma = vValue.Split(new char[] { ',' });
+                        string[] ssModifiers = vValue.Split(new char[] { ',' });
                         // Each modifier may also add to the ReadRaw and Grid counts, so listing
                         // one twice counts it twice.
-                        foreach (string ssValue in hasComma)
+                        foreach (string ssValue in ssModifiers)
                         {
                             // === +C ISS " in focal plane mm" for Image Sensor Frame
                             if (ssValue.ToLower().StartsWith("iss"))

@@ -31,7 +31,7 @@ namespace ValteTra.IO {
         static public FileError ReadString(ref TiffStream rTiffStream, ref String rString, UInt32 vMaximumLength = 0, bool vFixedLength = false) {
             rString = null;
             FileError fe;
-            UInt32 l = (vMaximumLength == 0) ?  (UInt32) 1024 : vMaximumLength;
+            UInt32 l = (vMaximumLength == 0) ? 1024 : vMaximumLength;
             char[] va = new char[l];
             if((fe = rTiffStream.Read(ref va)) == null) {
                 rString = new String(va);
@@ -40,12 +40,7 @@ namespace ValteTra.IO {
                     rString = rString.Substring(0, i);
                 }
                 if(!vFixedLength) {
-                    TiffStream tiffstream = rTiffStream;
-                    long q = tiffstream.Position;
-                    UInt32 z = l;
-                    int y = rString.Length;
-                    int x = (i == -1) ? 0 : 1;
-                    tiffstream.Position = q -(z -(y +x));
+                    rTiffStream.Position -= l -(rString.Length +((i == -1) ? 0 : 1));
                 }
             }
             return fe;
