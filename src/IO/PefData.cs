@@ -224,17 +224,17 @@ namespace ValteTra.IO
 
             ushort[] vRaSplitsUInt16 = new ushort[vFormat];
                 vTiffStream.Read(ref vRaSplitsUInt16);
-            byte[] vRaSegmenteesByte = new byte[vFormat];
-                vTiffStream.Read(ref vRaSegmenteesByte);
+            byte[] vRaLengthsByte = new byte[vFormat];
+                vTiffStream.Read(ref vRaLengthsByte);
 
             for (int vI = 0; vI < vFormat; vI++)
             {
-                if (vRaSegmenteesByte[vI] > 12)
+                if (vRaLengthsByte[vI] > 12)
                 {
                     return;
                 }
-                int vNum = 1 << (12 - vRaSegmenteesByte[vI]);
-                ushort vHuff = (ushort)((vRaSegmenteesByte[vI] << 8) | vI);
+                int vNum = 1 << (12 - vRaLengthsByte[vI]);
+                ushort vHuff = (ushort)((vRaLengthsByte[vI] << 8) | vI);
                 int vJ = vRaSplitsUInt16[vI];
                 if (vJ + vNum > vTreeLength)
                 {
@@ -252,15 +252,15 @@ namespace ValteTra.IO
             BitStream vBitStream
                 = new BitStream(rTiffStream, TotalByteCount * 8);
             _ImageData = new short[Height][];
-            ushort[][] vI2Raushort = new ushort[2][];
-            vI2Raushort[0] = new ushort[2];
-            vI2Raushort[1] = new ushort[2];
+            ushort[][] vRowPredictor = new ushort[2][];
+            vRowPredictor[0] = new ushort[2];
+            vRowPredictor[1] = new ushort[2];
             for (int vRow = 0; vRow < Height; vRow++)
             {
                 _ImageData[vRow] = new short[Width];
-                int[] vI2Raint = new int[2];
-                vI2Raint[0] = vI2Raushort[vRow % 2][0];
-                vI2Raint[1] = vI2Raushort[vRow % 2][1];
+                int[] vColPredictor = new int[2];
+                vColPredictor[0] = vRowPredictor[vRow % 2][0];
+                vColPredictor[1] = vRowPredictor[vRow % 2][1];
                 for (int vCol = 0; vCol < Width; vCol++)
                 {
                     uint vTemp0UInt32 = vBitStream.PeekBits(12);
@@ -273,12 +273,12 @@ namespace ValteTra.IO
                     {
                         vDiffUInt16 -= (ushort)((1 << vShByte) - 1);
                     }
-                    vI2Raint[vCol % 2] += (short)vDiffUInt16;
-                    short vSShort = (short)vI2Raint[vCol % 2];
+                    vColPredictor[vCol % 2] += (short)vDiffUInt16;
+                    short vSShort = (short)vColPredictor[vCol % 2];
                     _ImageData[vRow][vCol] = vSShort;
                     if (vCol < 2)
                     {
-                        vI2Raushort[vRow % 2][vCol % 2] = (ushort)vI2Raint[vCol % 2];
+                        vRowPredictor[vRow % 2][vCol % 2] = (ushort)vColPredictor[vCol % 2];
                     }
                 }
             }

@@ -418,8 +418,8 @@ namespace ValteTra.IO
 						// This picks the first CM key, in comment order, at or above the value.
 						// With no such key, FindIndex gives -1, which casts to 65535 and then to
 						// byte 255.
-						ushort j_ = (ushort)cmkeys.FindIndex(GE(bVal));
-						bData[index++] = (byte)j_;
+						ushort cmindex = (ushort)cmkeys.FindIndex(GE(bVal));
+						bData[index++] = (byte)cmindex;
 					}
 				}
 				var cmvalues = cmdict.Values;

@@ -212,9 +212,9 @@ namespace ValteTra.IO
         {
             if (vTranspose)
             {
-                int foo = CFACols;
+                int swap = CFACols;
                 CFACols = CFARows;
-                CFARows = foo;
+                CFARows = swap;
             }
             // The pattern is read row by row; codes other than R, G and B leave the default R.
             _CFAArray = new CFAColor[CFARows, CFACols];
@@ -1729,10 +1729,10 @@ namespace ValteTra.IO
             {
                 int srcRow = cfaRow * vPgmMap.SrcRows;
                 int dstRow = (cfaRow - rowR0) * vPgmMap.DstRows;
-                for (int epilonCol = colC0; epilonCol < colC9; ++epilonCol)
+                for (int cfaCol = colC0; cfaCol < colC9; ++cfaCol)
                 {
-                    int srcCol = epilonCol * vPgmMap.SrcCols;
-                    int dstCol = (epilonCol - colC0) * vPgmMap.DstCols;
+                    int srcCol = cfaCol * vPgmMap.SrcCols;
+                    int dstCol = (cfaCol - colC0) * vPgmMap.DstCols;
                     foreach (PgmMapEntry pgmMapEntry in vPgmMap.PgmMapEntryList)
                     {
                         ushort v = vGetPixel(srcRow + pgmMapEntry.SrcRow, srcCol + pgmMapEntry.SrcCol);

@@ -442,8 +442,8 @@ namespace ValteTra.NEFUtil
 
         static double GetDSNUZScore(int vRow, int vCol)
         {
-            double oShort = (accImageData[vRow][vCol] - GetPixelSignal) / GetPixelNoise;
-            return (oShort);
+            double oZscore = (accImageData[vRow][vCol] - GetPixelSignal) / GetPixelNoise;
+            return (oZscore);
         }
 
         static double GetPRNUZScore(int vRow, int vCol)
@@ -857,18 +857,18 @@ namespace ValteTra.NEFUtil
                             string oSource = IP.Get(IP.Property._InputFilename);
                             string oFilename = System.IO.Path.Combine(oOutput, string.Concat(System.IO.Path.GetFileNameWithoutExtension(oSource), "_compare.txt"));
 
-                            var oFile2 = new StreamWriter(oFilename);
+                            var oCompareFile = new StreamWriter(oFilename);
                             for (int r = 0; r < oRawData[0].ImageData.Length; r++)
                             {
                                 for (int c = 2; c < oRawData[0].ImageData[r].Length - 2; c++)
                                 {
                                     if (oRawData[0].ImageData[r][c] != oRawData[1].ImageData[r][c - 2])
                                     {
-                                        oFile2.WriteLine("{0} {1} {2} {3}", r, c - 2, oRawData[0].ImageData[r][c], oRawData[1].ImageData[r][c - 2]);
+                                        oCompareFile.WriteLine("{0} {1} {2} {3}", r, c - 2, oRawData[0].ImageData[r][c], oRawData[1].ImageData[r][c - 2]);
                                     }
                                 }
                             }
-                            oFile2.Close();
+                            oCompareFile.Close();
                             goto Finish;
                         }
 
