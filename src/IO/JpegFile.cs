@@ -102,7 +102,7 @@ namespace ValteTra.IO
             {
                 // Compression 6 is old-style JPEG in the TIFF standard. Its location comes from
                 // JPEGInterchangeFormat and its length from JPEGInterchangeFormatLength.
-                if (rTiffDirectoryEntry.Scalar_UInt16 == (UInt16) 6)
+                if (rTiffDirectoryEntry.Scalar_UInt16 == 6)
                 {
                     rTiffDirectoryEntry = rTiffDirectory.Find (TiffTagInfo.TiffTagEnum.JPEGInterchangeFormat);
                     if (rTiffDirectoryEntry == null) goto lEnd;
@@ -111,13 +111,13 @@ namespace ValteTra.IO
                     if (rTiffDirectoryEntry == null) goto lEnd;
                     _Length = rTiffDirectoryEntry.Scalar_UInt32;
                 }
-                else if (rTiffDirectoryEntry.Scalar_UInt16 == (UInt16) 7)
+                else if (rTiffDirectoryEntry.Scalar_UInt16 == 7)
                 {
                     rTiffDirectoryEntry = rTiffDirectory.Find (TiffTagInfo.TiffTagEnum.StripOffsets);
-                    if (rTiffDirectoryEntry == null || rTiffDirectoryEntry.Count != (UInt32) 1) goto lEnd;
+                    if (rTiffDirectoryEntry == null || rTiffDirectoryEntry.Count != 1) goto lEnd;
                     _Offset = rTiffDirectoryEntry.Scalar_UInt32;
                     rTiffDirectoryEntry = rTiffDirectory.Find (TiffTagInfo.TiffTagEnum.StripByteCounts);
-                    if (rTiffDirectoryEntry == null || rTiffDirectoryEntry.Count != (UInt32) 1) goto lEnd;
+                    if (rTiffDirectoryEntry == null || rTiffDirectoryEntry.Count != 1) goto lEnd;
                     _Length = rTiffDirectoryEntry.Scalar_UInt32;
                 }
                 else goto lEnd;

@@ -1606,7 +1606,7 @@ namespace ValteTra.IO
 
                     // Target SNR for the dynamic range estimate, scaled by visible height relative
                     // to 800 rows; at factor 1 and 4000 rows it gives 20 / 5 = 4.
-                    _SNR20 = (double)_SNRfactor * 20.0 / ((VisibleBot - VisibleTop) / 800.0);
+                    _SNR20 = _SNRfactor * 20.0 / ((VisibleBot - VisibleTop) / 800.0);
                     if ((CFARows == 1) && (CFACols == 6)) { _SNR20 /= Math.Sqrt(3); } // Compensation for non-standard Fuji pattern
                     if ((CFARows == 2) && (CFACols == 4)) { _SNR20 /= 2; } // Compensation for Pentax K-5
 

@@ -38,7 +38,7 @@ namespace ValteTra.IO
                         {
                             X = oRootDirectory;
                             var vExifOffset = oExifDirectoryEntry.Scalar_UInt32;
-                            var oExifDirectory = new TiffDirectory(ref X, ref _TiffStream, ref oTiffHeader, (UInt32)(vExifOffset), ref TiffTagInfo.Tiff);
+                            var oExifDirectory = new TiffDirectory(ref X, ref _TiffStream, ref oTiffHeader, vExifOffset, ref TiffTagInfo.Tiff);
                             if ((LastError = oExifDirectory.LastError) != null) { goto StopProcessing; }
                             ImageProperties.Gather(ref oExifDirectory, MakerNoteHeader.MakerNoteEnum.Unknown);
                         }

@@ -33,7 +33,7 @@ namespace ValteTra.IO
                         TiffDirectoryEntryValue ttdev = null;
                         if (ttitag != null && ttitag.Name != "MakerNote" && ttitag.Name != "DngPrivateData")
                         {
-                            ttdev = TiffDirectoryEntryValue.Create(ttde, (uint)(ucount > 256 ? 256 : ucount));
+                            ttdev = TiffDirectoryEntryValue.Create(ttde, ucount > 256 ? 256 : ucount);
                             if (TiffDirectoryEntry.Bytes[(int)ttde] * ucount <= 4)
                             {
                                 long lpos = rTiffStream.Position;

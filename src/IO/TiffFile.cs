@@ -485,19 +485,19 @@ namespace ValteTra.IO
             ExifIFD = rMainDirectory.Find(TiffTagInfo.TiffTagEnum.SubIFDs);
             if (ExifIFD != null)
             {
-                UInt32[] SubIFDArray = (UInt32[])ExifIFD.Array_UInt32; 
+                UInt32[] SubIFDArray = ExifIFD.Array_UInt32; 
 
                 TiffDirectory[] SubIFD = new TiffDirectory[SubIFDArray.Length];
-                for (Index = 0; Index < (int)SubIFDArray.Length; Index++)
+                for (Index = 0; Index < SubIFDArray.Length; Index++)
                 {
                     SubIFD[Index]=null;
                 }
 
                 // All sub-directories are parsed before any is walked. The first parse failure
                 // ends the read.
-                for (int k = 0; k < (int)SubIFDArray.Length; k++)
+                for (int k = 0; k < SubIFDArray.Length; k++)
                 {
-                    SubIFD[k] = new TiffDirectory(ref Parent, ref _TiffStream, ref rMainHeader, (UInt32)SubIFDArray[k], ref TiffTagInfo.Tiff);
+                    SubIFD[k] = new TiffDirectory(ref Parent, ref _TiffStream, ref rMainHeader, SubIFDArray[k], ref TiffTagInfo.Tiff);
                     if ((LastError = SubIFD[k].LastError) != null)
                     {
                         break;
@@ -507,7 +507,7 @@ namespace ValteTra.IO
                 {
                     goto TiffFile_Read_Exit;
                 }
-                for (int k = 0; k < (int)SubIFDArray.Length; k++)
+                for (int k = 0; k < SubIFDArray.Length; k++)
                 {
                     TiffDirectory rDataDirectory2 = rSubDirectory;
                     // Directories with no entries are skipped rather than walked.

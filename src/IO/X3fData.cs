@@ -139,7 +139,7 @@ namespace ValteTra
                             for (int col = 0; col < 3; col++)
                             {
                                 long dataOffsetSave = rTiffStream.Position;
-                                BitStream bitStream = new BitStream(rTiffStream, ((uint)dataOffset[col] * 8));
+                                BitStream bitStream = new BitStream(rTiffStream, (dataOffset[col] * 8));
                                 // Store previous pixel.
                                 ushort[,] grayPixelAverage = new ushort[2, 2] { { rowDUShort[col], rowDUShort[col] }, { rowDUShort[col], rowDUShort[col] } };
                                 for (int row = 0; row < rX3fDirectoryEntryI.Rows; row++)
@@ -161,7 +161,7 @@ namespace ValteTra
                                         byte huffShift = x3fDecode.Shift;
                                         if (bitStream.SkipBits((byte)(huffBits + huffShift)))
                                             break;
-                                        bits >>= ((int)max_bits + huff_last_k - (huffBits + huffShift));
+                                        bits >>= (max_bits + huff_last_k - (huffBits + huffShift));
                                         bits &= ((1 << huffShift) - 1);
                                         if ((huffShift > 0) && ((bits & (1 << (huffShift - 1))) == 0))
                                             bits -= ((1 << huffShift) - 1); // Arithmetic right shift.
@@ -283,7 +283,7 @@ namespace ValteTra
                         // Depending on camera type, the (say) red lowest value will be
                         // some offset over zero, other cameras it may be substantilly negative.
                         //
-                        short[] minimum = new short[] { (short)0x7fff, (short)0x7fff, (short)0x7fff };
+                        short[] minimum = new short[] { 0x7fff, 0x7fff, 0x7fff };
                         short[] maximum = new short[] { -1, -1, -1 };
                         // camera to XYZ matricies.
                         X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM camToXYZ = rX3fDirectoryEntryC.Find("CamToXYZ_Flash") as X3fDirectoryEntryC.X3fDirectoryEntryCMb.X3fDirectoryEntryCMbM;
@@ -295,15 +295,15 @@ namespace ValteTra
                             // Out of sync?
                             if (bitStream.Position < uRows[row] * 8)
                             {
-                                uint askSkip = (uint)(uRows[row] * 8 - bitStream.Position);
+                                uint askSkip = uRows[row] * 8 - bitStream.Position;
                                 bitStream.SkipBits((byte)askSkip);
                             }
                             //
                             // Each row the color offset from previous starts at zero.
                             this._ImageData[row] = new short[this.Width * 3];
-                            short[] huffSigned = new short[] { (short)0, (short)0, (short)0 };
-                            short[] huffMin = new short[] { (short)0x7fff, (short)0x7fff, (short)0x7fff };
-                            short[] huffMax = new short[] { (short)(-1), (short)(-1), (short)(-1) };
+                            short[] huffSigned = new short[] { 0, 0, 0 };
+                            short[] huffMin = new short[] { 0x7fff, 0x7fff, 0x7fff };
+                            short[] huffMax = new short[] { -1, -1, -1 };
                             for (int col = 0; col < rX3fDirectoryEntryI.Columns; col++)
                             {
                                 for (int c = 0; c < 3; c++)

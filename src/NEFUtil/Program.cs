@@ -1494,7 +1494,7 @@ namespace ValteTra.NEFUtil
                                 oComputePixelType = ComputeDSNUPixel;
                             }
 
-                            float[,] oData = RawData.ExtractFloat((uint)accImageData[0].Length, (uint)accImageData.Length, GetRawPixel, oPgmMapList[1+(int)color], valueDiv);
+                            float[,] oData = RawData.ExtractFloat((uint)accImageData[0].Length, (uint)accImageData.Length, GetRawPixel, oPgmMapList[1+color], valueDiv);
                             int[,] oPixels = new int[oData.GetUpperBound(0) + 1, oData.GetUpperBound(1) + 1];
 
                             HF rowHistogram = new HF( 16, 0);
