@@ -1,10 +1,4 @@
 using System;
-using System.Linq;
-using System.Text;
-using System.Windows;
-
-using System.IO;
-using ValteTra.IO;
 
 namespace ValteTra.IO {
     public class IccDirectoryEntryValue : FileElement {

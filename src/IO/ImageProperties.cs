@@ -1,15 +1,7 @@
 using System;
-using System.IO;
-using System.Runtime.InteropServices;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
-
-using ValteTra.IO;
-
 
 namespace ValteTra.IO
 {
-
     //  Pulls together certain image properties from the 
     //  metadata.
     static public class ImageProperties

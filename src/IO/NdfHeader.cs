@@ -1,11 +1,3 @@
-using System;
-using System.Linq;
-using System.Text;
-using System.Windows;
-
-using System.IO;
-using ValteTra.IO;
-
 namespace ValteTra.IO {
     public class NdfHeader : FileElement {
         #region Constructors

@@ -2,9 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using System.Windows.Media.Media3D;
-using System.IO;
-
 
 #endregion
 

@@ -1,10 +1,5 @@
 using System;
-using System.Linq;
-using System.Text;
-using System.Windows;
-
 using System.IO;
-using ValteTra.IO;
 
 namespace ValteTra.IO {
     public class X3fFile : FileElement {
